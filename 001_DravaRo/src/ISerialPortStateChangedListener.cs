@@ -1,0 +1,11 @@
+using System.Management;
+using System.Windows;
+using System.Windows.Threading;
+
+namespace DravaRo
+{
+    public interface ISerialPortStateChangedListener
+    {
+        void onPortWrittingStateChanged(bool isWrite);
+    }
+}

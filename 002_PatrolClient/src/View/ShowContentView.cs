@@ -1,0 +1,17 @@
+using MahApps.Metro.Controls;
+using MahApps.Metro.Controls.Dialogs;
+
+using System.Windows;
+using System.Windows.Controls;
+
+using ViewContainer;
+
+namespace PatrolClient.View
+{
+    public class ShowContentView : ShowMetroDialogView
+    {
+        public ShowContentView()
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace PatrolClient.ViewModel.Notification
+{
+    public class BulletinTemplateViewModel : ShowContentViewModel
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace System.Runtime.CompilerServices {
+  [AttributeUsage(AttributeTargets.Parameter, Inherited = false)]
+  internal sealed class CallerMemberNameAttribute : Attribute {
+    public CallerMemberNameAttribute() { }
+  }
+}
