@@ -27,7 +27,7 @@ namespace PatrolModel.Verify
                 error = "姓名" + errorInfo;
                 return false;
             }
-            if (user.RoleType == (long)Setting.Role.巡检员)
+            if (user.RoleType == Account.Role.Patroller)
             {
                 if (!VerifyCard(user.UserInfo?.Card, out error))
                 {
