@@ -1,0 +1,10 @@
+namespace DravaRo.Flows
+{
+    public class TestBuzzer : WriteFlow
+    {
+        public TestBuzzer() : base(2000, 2)
+        {
+            this.Output = new DeviceOutput(WCommand.TEST_BUZZER);
+        }
+    }
+}
