@@ -12,9 +12,9 @@ namespace PatrolClient.View
         public static readonly DependencyProperty WindowContentProperty
             = DependencyProperty.Register("WindowContent", typeof(FrameworkElement), typeof(PopupWindowAction), new PropertyMetadata(null));
         public static readonly DependencyProperty IsModalProperty
-            = DependencyProperty.Register("IsModal", typeof(bool), typeof(PopupWindowAction), new PropertyMetadata(null));
+            = DependencyProperty.Register("IsModal", typeof(bool), typeof(PopupWindowAction), new PropertyMetadata(false));
         public static readonly DependencyProperty CenterOverAssociatedObjectProperty
-            = DependencyProperty.Register("CenterOverAssociatedObject", typeof(bool), typeof(PopupWindowAction), new PropertyMetadata(null));
+            = DependencyProperty.Register("CenterOverAssociatedObject", typeof(bool), typeof(PopupWindowAction), new PropertyMetadata(false));
 
 
         public FrameworkElement WindowContent

@@ -58,10 +58,10 @@ namespace PatrolClient.ViewModel
                 {
                     switch (response.Content.Compare(currentVersion))
                     {
-                        case PatrolModel.Extention.ClientVersionExtension.VersionCompareResult.VersionEqual:
+                        case PatrolModel.Extention.ClientVersionExtension.VersionCompareResult.LATEST:
                             MessageBox.Show("当前已是最新版本");
                             break;
-                        case PatrolModel.Extention.ClientVersionExtension.VersionCompareResult.VersionServerNewer:
+                        case PatrolModel.Extention.ClientVersionExtension.VersionCompareResult.HAS_UPDATE:
                             MessageBoxResult result = MessageBox.Show("是否现在更新?", "有新的版本",
                                 MessageBoxButton.OKCancel);
                             if (result == MessageBoxResult.OK)
@@ -69,7 +69,7 @@ namespace PatrolClient.ViewModel
                                 ShutdownAndRunUpdater();
                             }
                             break;
-                        case PatrolModel.Extention.ClientVersionExtension.VersionCompareResult.VersionClientNewer:
+                        case PatrolModel.Extention.ClientVersionExtension.VersionCompareResult.FORCE_UPDATE:
                             MessageBoxResult _result = MessageBox.Show("点击确定开始更新", "当前版本已过时",
                                 MessageBoxButton.OKCancel, MessageBoxImage.Exclamation);
                             if (_result == MessageBoxResult.OK)
@@ -77,10 +77,10 @@ namespace PatrolClient.ViewModel
                                 ShutdownAndRunUpdater();
                             }
                             break;
-                        case PatrolModel.Extention.ClientVersionExtension.VersionCompareResult.ServerVersionIllegal:
+                        case PatrolModel.Extention.ClientVersionExtension.VersionCompareResult.SERVER_VERISON_ERROR:
                             MessageBox.Show("服务器版本信息异常");
                             break;
-                        case PatrolModel.Extention.ClientVersionExtension.VersionCompareResult.ClientVersionIllegal:
+                        case PatrolModel.Extention.ClientVersionExtension.VersionCompareResult.CLIENT_VERSION_ERROR:
                             MessageBox.Show("客户端版本信息异常,请去官网下载最新版本软件");
                             break;
                     }

@@ -7,7 +7,6 @@
  * selection, and delete reloads the data after the service call succeeds.
  */
 using Microsoft.Practices.Prism.Commands;
-using PatrolClient.MahApps;
 using PatrolModel;
 using PatrolModel.Account;
 using PatrolModel.Extension;
@@ -111,7 +110,7 @@ namespace PatrolClient.ViewModel
             // Datas[0] is treated as the user's own station. Assigning it also fires the setter,
             // which refreshes the commands and notifies the listener.
             SelectedStation = MainWindowViewModel.UserStation = Datas?[0];
-            AttachParentStation(SelectedStation, Datas?[0].GetRelatedStations());
+            AttachParentStation(SelectedStation, Datas?[0].GetRelatedStations(false, true));
 
             // The warning shows for anything under 30 days, including an already past date, which
             // gives negative days. Otherwise any earlier tip is cleared.
@@ -174,7 +173,7 @@ namespace PatrolClient.ViewModel
             oldData = SelectedStation.Clone() as Station;
             if (oldData.ParentStation == null)
             {
-                oldData.ParentStation = SelectedStation.GetRelatedStations().FirstOrDefault(s => s.StationId == oldData.ParentStationId);
+                oldData.ParentStation = SelectedStation.GetRelatedStations(true, false).FirstOrDefault(s => s.StationId == oldData.ParentStationId);
             }
             base.Update(oldData);
         }
@@ -196,7 +195,7 @@ namespace PatrolClient.ViewModel
 
             if (confirmStationName != station.Name)
             {
-                ShowMessageDialog.Invoke("删除失败,请输入要删除的站点名称");
+                ShowMessageDialog.Invoke("删除失败", "请输入要删除的站点名称");
                 return;
             }
 
@@ -211,13 +210,24 @@ namespace PatrolClient.ViewModel
                 }
                 else
                 {
-                    ShowMessageDialog.Invoke($"删除失败:{result.Message}");
+                    ShowMessageDialog.Invoke("删除失败", result.Message);
                 }
             }
         }
 
         #endregion
 
+        protected override (string, string) GetDeleteWarningText(Station data)
+        {
+            return ($"确定要删除站点: {data.Name}?", "该站点下的所有数据将被清空!");
+        }
+
+        /// <summary>
+        /// The station tree has no list report, so there is nothing to print.
+        /// </summary>
+        public override void Print(Control control)
+        {
+        }
 
         /// <summary>
         /// Left empty, so this view model takes no action on station-change notifications.

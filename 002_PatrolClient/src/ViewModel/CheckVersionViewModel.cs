@@ -144,13 +144,13 @@ namespace PatrolClient.ViewModel
 
                     switch (ClientVersionExtension.Compare(res.Content, clientVersion))
                     {
-                        case ClientVersionExtension.VersionCompareResult.Equal:
-                        case ClientVersionExtension.VersionCompareResult.ServerLower:
+                        case ClientVersionExtension.VersionCompareResult.LATEST:
+                        case ClientVersionExtension.VersionCompareResult.SERVER_VERISON_ERROR:
                         default:
                             Status += "未发现可用更新...\n正在启动客户端...";
                             await WaitAndRun(Close);
                             break;
-                        case ClientVersionExtension.VersionCompareResult.MinorUpdate:
+                        case ClientVersionExtension.VersionCompareResult.HAS_UPDATE:
                             if (SettingManager.Instance.IgnoreVersion.ToString() == res.Content.LatestVersion)
                             {
                                 break;
@@ -171,11 +171,11 @@ namespace PatrolClient.ViewModel
                                 ShowOptions = true;
                             }
                             break;
-                        case ClientVersionExtension.VersionCompareResult.MajorUpdate:
+                        case ClientVersionExtension.VersionCompareResult.FORCE_UPDATE:
                             Status += $"发现重要更新,自动开始更新...\n";
                             await WaitAndRun(ShutdownAndRunUpdater, 3500);
                             break;
-                        case ClientVersionExtension.VersionCompareResult.SeriousError:
+                        case ClientVersionExtension.VersionCompareResult.CLIENT_VERSION_ERROR:
                             Status += $"客户端版本信息异常,请去官网下载最新版本软件";
                             await WaitAndRun(Close, 5000);
                             break;

@@ -46,7 +46,7 @@ namespace PatrolClient.ViewModel
             base.AfterLoadDatas(responseStatus);
         }
 
-        protected override (string text, string subtext) GetDeleteWarningText(Event data)
+        protected override (string, string) GetDeleteWarningText(Event data)
         {
             return ($"是否要删除事件:{data.Name}", $"被删除的数据无法恢复.");
         }

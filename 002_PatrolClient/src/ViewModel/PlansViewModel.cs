@@ -55,7 +55,7 @@ namespace PatrolClient.ViewModel
         }
         protected override void Add(Plan initData)
         {
-            AppContentViewModel.Instance.ShowContent(ContentEnum.SetPlanDetail,new PlanDetailViewModel());
+            AppContentViewModel.Instance.ShowContent(ContentEnum.SetPlanDetail,new PlanDetailViewModel(null));
         }
 
         protected override void Update(Plan plan)

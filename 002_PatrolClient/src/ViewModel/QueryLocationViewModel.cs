@@ -100,7 +100,7 @@ namespace PatrolClient.ViewModel
         {
             browser = webBrowser;
 
-            DateQueryInfo = new DateQueryInfo(DateTime.Now.SetBeginOfMonth().SetBeginOfDay(), DateTime.Now.SetEndOfDay());
+            DateQueryInfo = new DateQueryInfo(DateTime.Now.SetBeginOfMonth().SetBeginOfDay(), DateTime.Now.SetEndOfDay(), () => CQuery?.RaiseCanExecuteChanged());
 
             Initial();
 

@@ -51,7 +51,7 @@ namespace PatrolClient.ViewModel
             set 
             {                
                 SetProperty(ref _Role, value, "SelectRole"); 
-                if (_Role.Type == Role.TYPE_PATROLLER)
+                if (_Role.Type == Role.Patroller)
                 {
                     if (MainWindowViewModel.UserStation?.StationInfo?.RFID == true)
                     {
@@ -67,7 +67,7 @@ namespace PatrolClient.ViewModel
                     ShowCard = Visibility.Collapsed;
                 }
 
-                if (_Role.Type == Role.TYPE_PATROLLER)
+                if (_Role.Type == Role.Patroller)
                 {
                     if (MainWindowViewModel.UserStation?.StationInfo?.RFID == false)
                     {
@@ -154,16 +154,16 @@ namespace PatrolClient.ViewModel
             if (isAddUser)         
             {
                 this.RoleSelectable = false;
-                Roles = new List<Role> { isPatroller ? new Role(Role.TYPE_PATROLLER) : new Role(Role.TYPE_USER) };
+                Roles = new List<Role> { isPatroller ? new Role(Role.Patroller) : new Role(Role.Manager) };
                 SelectRole = Roles[0];
             }
             else
             {
                 this.RoleSelectable = !(User.Id == MainWindowViewModel.User.Id);
-                Roles = new List<Role> { new Role(Role.TYPE_MANAGER), new Role(Role.TYPE_USER) };
+                Roles = new List<Role> { new Role(Role.SystemManager), new Role(Role.Manager) };
                 if (User.Station.IsFinalStation)
                 {
-                    Roles.Add(new Role(Role.TYPE_PATROLLER));
+                    Roles.Add(new Role(Role.Patroller));
                 }
                 SelectRole = Roles.Find(r => r.Type == User.RoleType);
             }           
@@ -184,12 +184,12 @@ namespace PatrolClient.ViewModel
             User.RoleType = SelectRole.Type;
             switch (User.RoleType)
             {
-                case Role.TYPE_USER:
+                case Role.Manager:
                     {
                         User.StationId = SelectedStation.StationId;
                         break;
                     }
-                case Role.TYPE_PATROLLER:
+                case Role.Patroller:
                     {
                         User.StationId = SelectedStation.StationId;
                         break;

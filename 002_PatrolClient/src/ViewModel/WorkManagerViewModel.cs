@@ -28,6 +28,9 @@ namespace PatrolClient.ViewModel
         QueryErrors = 3 * 10 + 4,
         QueryChart = 3 * 10 + 5,
         QueryReport = 3 * 10 + 6,
+        ReadPatrol = 3 * 10 + 7,
+        ReadHit = 3 * 10 + 8,
+        QueryLocation = 3 * 10 + 9,
         #endregion
         #region 统计
         AnalysisResults = 4 * 10 + 1,
@@ -43,6 +46,15 @@ namespace PatrolClient.ViewModel
         #endregion
         #region 系统
         OperateLog = 9 * 10 + 1,
+        #endregion
+        #region 弹出窗口 (1000 及以上, 见 AppContentViewModel.POPUP_CONTENT_ENUM_START_INDEX)
+        Settings = 1000 + 1,
+        SystemInit = 1000 + 2,
+        ChangePassword = 1000 + 3,
+        DeviceTest = 1000 + 4,
+        AboutUs = 1000 + 5,
+        Error = 1000 + 6,
+        Reanalysis = 1000 + 7,
         #endregion
 
 

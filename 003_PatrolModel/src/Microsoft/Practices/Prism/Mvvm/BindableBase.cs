@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 
 namespace Microsoft.Practices.Prism.Mvvm
@@ -30,6 +31,15 @@ namespace Microsoft.Practices.Prism.Mvvm
             storage = value;
             this.OnPropertyChanged(propertyName);
             return true;
+        }
+
+        /// <summary>
+        /// Sets the property and notifies listeners with the name taken from a property expression,
+        /// e.g. <c>() => Title</c>.
+        /// </summary>
+        protected virtual bool SetProperty<T>(ref T storage, T value, Expression<Func<T>> propertyExpression)
+        {
+            return this.SetProperty(ref storage, value, ((MemberExpression)propertyExpression.Body).Member.Name);
         }
 
         /// <summary>
