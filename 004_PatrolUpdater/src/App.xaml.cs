@@ -7,6 +7,8 @@ using System.Reflection;
 using System.Security.Principal;
 using System.Windows;
 
+[assembly: log4net.Config.XmlConfigurator(Watch = true)]
+
 namespace PatrolUpdater
 {
     /// <summary>
@@ -24,7 +26,7 @@ namespace PatrolUpdater
             Logger.Info("CommandLineArgs:" + String.Join(" ", args));
             if (CheckAdministrator())
             {
-                ApiConstant.SERVER_ADDRESS = "http://update-api.example/";
+                ApiConstant.SERVER_ADDRESS = System.Configuration.ConfigurationManager.AppSettings["ServerAddress"] ?? "http://update-api.example/";
                 var startOption = StartupOption.Check;
                 if (hasArgs)
                     Enum.TryParse(args[1], true, out startOption);
