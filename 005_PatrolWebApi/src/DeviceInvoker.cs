@@ -1,0 +1,24 @@
+// Paths: GET api/v1/Devices?stationId=N (begin/end not sent); POST/PUT api/v1/Devices (Device);
+// DELETE api/v1/Devices?Id=N; DELETE api/v1/Devices/init?stationId=N.
+using System;
+using System.Collections.Generic;
+using System.Web;
+using PatrolModel.Setting;
+
+namespace PatrolWebApi
+{
+    /// <summary>
+    /// 巡检设备
+    /// </summary>
+    public class DeviceInvoker : ApiBaseInvoker<Device>, IQueryStationInfo<Device>
+    {
+        public override string API_URI { get { return @"api/v1/Devices"; } }
+
+        public ApiResponse<IList<Device>> QueryDatasByStationId(long stationId, DateTime? begin = null, DateTime? end = null)
+        {
+            var nvc = HttpUtility.ParseQueryString(string.Empty);
+            nvc["stationId"] = stationId.ToString();
+            return GetDatas(nvc);
+        }
+    }
+}
