@@ -24,13 +24,13 @@ mount --bind "$old/shm" /dev/shm
 ln -s pts/ptmx /dev/ptmx
 ln -s /proc/self/fd /dev/fd
 ln -s /proc/self/fd/0 /dev/stdin; ln -s /proc/self/fd/1 /dev/stdout; ln -s /proc/self/fd/2 /dev/stderr
-umount -l "$old"
+umount -l "$old" && rmdir "$old"
 
 gcc -shared -fPIC -O2 -o "$work/ioctlshim.so" "$here/ioctlshim.c" -ldl
 dotnet build -nologo -v q "$here/PatrolDevice.csproj" -o "$work/bin" >"$work/build.log" || { cat "$work/build.log"; exit 1; }
 
 pids=()
-trap 'for p in "${pids[@]}"; do kill "$p" 2>/dev/null || true; done; wait 2>/dev/null || true' EXIT
+trap 'for p in "${pids[@]}"; do kill "$p" 2>/dev/null || true; done; wait 2>/dev/null || true; rm -rf "$work"' EXIT
 socat pty,raw,echo=0,link=/dev/ttyUSB0 "pty,raw,echo=0,link=$work/reader" & pids+=($!)
 for i in $(seq 50); do [ -e "$work/reader" ] && [ -e /dev/ttyUSB0 ] && break; sleep 0.1; done
 mono "$work/bin/PatrolDevice.exe" "$work/reader" "$here/device.txt" "$work" & pids+=($!)
