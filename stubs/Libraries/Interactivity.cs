@@ -73,7 +73,13 @@ namespace System.Windows.Interactivity
     [ContentProperty("Actions")]
     public abstract class TriggerBase : System.Windows.Media.Animation.Animatable
     {
-        public TriggerActionCollection Actions { get; } = new TriggerActionCollection();
+        // A dependency property, so the actions share the trigger's inheritance context (DataContext).
+        private static readonly DependencyPropertyKey ActionsPropertyKey = DependencyProperty.RegisterReadOnly(
+            "Actions", typeof(TriggerActionCollection), typeof(TriggerBase), new PropertyMetadata(null));
+
+        protected TriggerBase() => SetValue(ActionsPropertyKey, new TriggerActionCollection());
+
+        public TriggerActionCollection Actions => (TriggerActionCollection)GetValue(ActionsPropertyKey.DependencyProperty);
 
         protected DependencyObject AssociatedObject { get; private set; }
 

@@ -113,6 +113,13 @@ namespace MahApps.Metro.Controls.Dialogs
                 var bar = new ProgressBar { Height = 16, Minimum = 0, Maximum = 1 };
                 panel.Children.Insert(1, bar);
                 window.Closing += (s, e) => e.Cancel = window.IsEnabled; // only CloseAsync closes it
+                // Like a modal dialog, the owner takes no input until the dialog closes.
+                Window owner = window.Owner;
+                if (owner != null)
+                {
+                    owner.IsEnabled = false;
+                    window.Closed += (s, e) => owner.IsEnabled = true;
+                }
                 window.Show();
                 return new ProgressDialogController(window, (TextBlock)panel.Children[0], bar);
             }).Task;
