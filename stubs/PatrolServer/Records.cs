@@ -153,12 +153,6 @@ namespace PatrolServer
             return List(Db.PatrolRecords.Where(p => ids.Contains(p.StationId) && InRange(r, p.PlaceTime) && (!onlyAttachments || p.Attachments?.Count > 0))
                 .OrderBy(p => p.PlaceTime).Select(RecordOut));
         }
-
-        Result Attachments(Req r)
-        {
-            var name = Path.GetFileName(new Uri(new Uri(baseUrl), r.Q["content"] ?? r.Q["url"] ?? "").AbsolutePath);
-            return FileOf(name);
-        }
         #endregion
 
         #region duties
@@ -206,7 +200,7 @@ namespace PatrolServer
         List<Duty> DutiesOf(Req r)
         {
             var ids = Scope(r, r.L("stationId"));
-            DateTime begin = r.D("begin"), end = r.D("end");
+            DateTime begin = r.D("begin", Now.Date), end = r.D("end", Now);
             Generate(ids, begin, end);
             return Db.Duties.Where(d => ids.Contains(d.StationId) && d.DutyBegin >= begin && d.DutyBegin <= end).OrderBy(d => d.DutyBegin).ToList();
         }

@@ -67,7 +67,7 @@ namespace PatrolServer
         public bool Has(string key) => !string.IsNullOrEmpty(Q[key]);
         public long L(string key) => long.TryParse(Q[key], out var v) ? v : throw new ApiException("参数错误: " + key);
         public bool B(string key) => bool.TryParse(Q[key]?.Trim(), out var v) && v;
-        public DateTime D(string key) => DateTime.TryParse(Q[key], CultureInfo.InvariantCulture, DateTimeStyles.None, out var v) ? v : throw new ApiException("参数错误: " + key);
+        public DateTime D(string key, DateTime? absent = null) => absent != null && !Has(key) ? absent.Value : DateTime.TryParse(Q[key], CultureInfo.InvariantCulture, DateTimeStyles.None, out var v) ? v : throw new ApiException("参数错误: " + key);
         public T Json<T>() => JsonConvert.DeserializeObject<T>(Body ?? "", Server.Json) ?? throw new ApiException("参数不能为空");
     }
 
@@ -77,6 +77,7 @@ namespace PatrolServer
         public string Message;
         public object Content;
         public string File;
+        public int Http = 200;
     }
 
     public partial class Server
@@ -114,7 +115,7 @@ namespace PatrolServer
                 ["Devices"] = Devices, ["Events"] = Events, ["Rfids"] = Rfids, ["HitRecords"] = HitRecords,
                 ["CardRecords"] = CardRecords, ["PatrolRecords"] = PatrolRecords, ["Duties"] = Duties,
                 ["Admins"] = Admins, ["CountInfos"] = CountInfos, ["LocationRecords"] = LocationRecords,
-                ["OperateLogs"] = OperateLogs, ["Attachments"] = Attachments,
+                ["OperateLogs"] = OperateLogs,
             };
             listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
@@ -236,7 +237,7 @@ namespace PatrolServer
 
         void Write(HttpListenerResponse resp, Result result)
         {
-            resp.StatusCode = 200;
+            resp.StatusCode = result.Http;
             if (result.File != null)
             {
                 resp.ContentType = "application/octet-stream";
@@ -261,7 +262,7 @@ namespace PatrolServer
         {
             var path = Path.Combine(FilesDir, name);
             if (name == "" || !File.Exists(path))
-                throw new ApiException("文件不存在");
+                return new Result { Status = -1, Message = "文件不存在", Http = 404 };
             return new Result { Status = 1, File = path };
         }
 
