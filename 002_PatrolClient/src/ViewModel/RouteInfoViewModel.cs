@@ -1,6 +1,5 @@
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
-using PatrolClient.Enum;
 using PatrolClient.Print;
 using PatrolClient.Utils;
 using PatrolModel.Account;
