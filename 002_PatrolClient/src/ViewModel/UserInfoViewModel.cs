@@ -5,6 +5,7 @@ using PatrolClient.Page;
 using PatrolClient.Utils;
 using PatrolModel;
 using PatrolModel.Account;
+using PatrolModel.Extension;
 using PatrolModel.Verify;
 using PatrolWebApi;
 using System;
@@ -171,7 +172,9 @@ namespace PatrolClient.ViewModel
 
         private bool LoadStations()
         {
-            return true;
+            Stations = MainWindowViewModel.UserStation.GetRelatedStations(false, true, true);
+            SelectedStation = Stations.Find(s => s.StationId == User.StationId) ?? SelectedStation;
+            return Stations.Count > 0;
         }
 
         private void UpdateStatus()
