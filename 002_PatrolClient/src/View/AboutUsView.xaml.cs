@@ -1,0 +1,13 @@
+namespace PatrolClient.View
+{
+    /// <summary>
+    /// AboutUsView.xaml 的交互逻辑
+    /// </summary>
+    public partial class AboutUsView : BasePopupView
+    {
+        public AboutUsView()
+        {
+            InitializeComponent();
+        }
+    }
+}
