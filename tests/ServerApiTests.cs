@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using PatrolModel.Account;
 using PatrolModel.Extension;
+using PatrolModel.Extention;
 using PatrolModel.Notificaton;
 using PatrolModel.Records;
 using PatrolModel.Setting;
@@ -12,6 +13,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace PatrolTests
@@ -187,7 +189,7 @@ namespace PatrolTests
         }
 
         [Fact]
-        public async System.Threading.Tasks.Task Version_LatestAndDownload()
+        public async Task Version_LatestAndDownload()
         {
             ApiConstant.AuthorizationTicket = null;
             var invoker = new VersionInvoker();
@@ -199,6 +201,162 @@ namespace PatrolTests
             var bytes = File.ReadAllBytes(Path.Combine(Dir, "dl") + "\\" + name);
             Assert.Equal(new FileInfo(Path.Combine(Dir, "files", name)).Length, bytes.Length);
             Assert.Equal("PK", System.Text.Encoding.ASCII.GetString(bytes, 0, 2));
+        }
+    }
+
+    /// <summary>Issue 4: devices, events, records, results and statistics. The seed holds records of 2024-05-06 for the plan "日常巡检".</summary>
+    public class ServerRecordTests : ServerTestBase
+    {
+        static readonly DateTime DayEnd = Day.SetEndOfDay();
+
+        static CardRecord Read(DateTime time, string card, string device = "0000ABCD01") => CardRecordExtension.CreateUsbRfidRecord(time, card, device);
+
+        [Fact]
+        public void Device_RegisterAndReadBack()
+        {
+            var invoker = new DeviceInvoker();
+            Assert.True(invoker.PostData(new Device { StationId = 2, DeviceId = "0000abcd02", Desc = "东区巡检机" }).IsSuccessful);
+            Assert.Equal("0000ABCD02", invoker.QueryDatasByStationId(2).Content.Single().DeviceId);
+            Assert.Equal("该巡检机已被注册", invoker.PostData(new Device { StationId = 3, DeviceId = "0000ABCD01" }).Message);
+        }
+
+        [Fact]
+        public void Events_OneByOneAndBatchWithBadCard()
+        {
+            var invoker = new EventInvoker();
+            var fire = invoker.PostData(new Event { StationId = 1, Name = "消防通道堵塞", Card = "EE00000002" }).Content;
+            fire.Name = "消防通道";
+            Assert.True(invoker.PutData(fire).IsSuccessful);
+            var batch = invoker.BatchPost(new List<Event> { new Event { StationId = 1, Name = "漏水", Card = "EE00000003" }, new Event { StationId = 1, Name = "停电", Card = "EE0003" } });
+            Assert.False(batch.IsSuccessful);
+            Assert.Equal("EE0003", JsonConvert.DeserializeObject<List<BatchPostResponse>>(batch.Message).Single().Card);
+            Assert.Equal(new[] { "门窗未关", "消防通道" }, invoker.QueryDatasByStationId(1).Content.Select(e => e.Name));
+            Assert.True(invoker.BatchPost(new List<Event> { new Event { StationId = 1, Name = "漏水", Card = "EE00000003" } }).IsSuccessful);
+            Assert.True(invoker.DeleteData("Id", fire.Id).IsSuccessful);
+            Assert.Equal(new[] { "门窗未关", "漏水" }, invoker.QueryDatasByStationId(1).Content.Select(e => e.Name));
+        }
+
+        [Fact]
+        public void CardRecords_OnlyFromRegisteredDevice_BecomePatrolRecords()
+        {
+            var invoker = new CardRecordInvoker();
+            Assert.Equal("巡检机FFFFFFFFFF未在本站点注册", invoker.CanPostDeviceRecord("FFFFFFFFFF").Message);
+            Assert.True(invoker.CanPostDeviceRecord("0000abcd01").IsSuccessful);
+            var t = new DateTime(2024, 6, 1, 9, 0, 0);
+            Assert.False(invoker.PostUsbRecords(new List<CardRecord> { Read(t, "0000000003", "FFFFFFFFFF") }).IsSuccessful);
+            var records = invoker.PostUsbRecords(new List<CardRecord>
+            {
+                Read(t, "AA00000002"), Read(t.AddMinutes(1), "0000000003"), Read(t.AddMinutes(2), "EE00000001"), Read(t.AddMinutes(3), "0000000003"), Read(t.AddMinutes(9), "0000000002")
+            }).Content;
+            Assert.Equal(new[] { "机房", "仓库" }, records.Select(r => r.PlaceName));
+            Assert.All(records, r => Assert.Equal(("李四", "一号线路"), (r.EmployeeName, r.RouteName)));
+            Assert.Equal("门窗未关", records[0].GetTextEvents());
+            // repeats within the station's interval (5 minutes) are dropped; the settings screen changes the interval
+            Assert.Empty(invoker.PostUsbRecords(new List<CardRecord> { Read(t.AddMinutes(12), "0000000002") }).Content);
+            var info = Admin.Station.StationInfo;
+            info.PatrolRecordSaveIntervals = 0;
+            Assert.Equal(0, new StationInfoInvoker().PutData(info).Content.PatrolRecordSaveIntervals);
+            Assert.Single(invoker.PostUsbRecords(new List<CardRecord> { Read(t.AddMinutes(12), "0000000002") }).Content);
+        }
+
+        [Fact]
+        public void HitRecords_UploadAndList()
+        {
+            var invoker = new HitRecordInvoker();
+            Assert.Equal(ApiResponseStatus.NONE_DATA, invoker.QueryDatasByStationId(1).Status);
+            Assert.True(invoker.PostData(new[] { new HitRecord { StationId = 1, Device = "0000ABCD01", Time = Day.AddHours(9) }, new HitRecord { StationId = 1, Device = "0000ABCD01", Time = Day.AddHours(10) } }).IsSuccessful);
+            Assert.Equal(new[] { Day.AddHours(10), Day.AddHours(9) }, invoker.QueryDatasByStationId(1).Content.Select(h => h.Time));
+        }
+
+        [Fact]
+        public void PatrolRecords_InDateRange_AndWithAttachments()
+        {
+            var invoker = new PatrolRecordInvoker();
+            Assert.Equal(new[] { "大门", "仓库" }, invoker.QueryDatasByStationId(1, Day.AddHours(8), Day.AddHours(9)).Content.Select(r => r.PlaceName));
+            var withAttachments = invoker.QueryDatasWithAttachmentsByStationId(1, Day, DayEnd).Content;
+            Assert.Equal(new long[] { 81, 83 }, withAttachments.Select(r => r.Id));
+            Assert.Equal("总部", withAttachments[0].Station.Name);
+            Assert.Equal(ApiResponseStatus.NONE_DATA, invoker.QueryDatasByStationId(2, Day, DayEnd).Status);
+        }
+
+        [Fact]
+        public void Duties_OfADay_PatrolledAndMissed()
+        {
+            var duties = new DutyInvoker().QueryDatasByStationId(1, Day, DayEnd).Content;
+            Assert.Equal(new[] { Day.AddHours(8), Day.AddHours(10) }, duties.Select(d => d.DutyBegin));
+            Assert.Equal(new[] { true, true, false }, duties[0].PatrolResults.Select(r => r.IsPatroled));
+            Assert.Equal(new[] { true, false, false }, duties[1].PatrolResults.Select(r => r.IsPatroled));
+            Assert.Equal(("张三", 81L), (duties[0].EmployeeName, duties[0].PatrolResults[0].PatrolRecord.Id));
+        }
+
+        [Fact]
+        public void Reanalysis_AfterLateUpload()
+        {
+            var duties = new DutyInvoker();
+            Assert.False(duties.QueryDatasByStationId(1, Day, DayEnd).Content[1].PatrolResults[2].IsPatroled);
+            Assert.Single(new CardRecordInvoker().PostUsbRecords(new List<CardRecord> { Read(Day.AddHours(11), "0000000003") }).Content);
+            Assert.False(duties.QueryDatasByStationId(1, Day, DayEnd).Content[1].PatrolResults[2].IsPatroled);
+            Assert.True(new AdminInvoker().Reanalysis(1, Day, DayEnd).IsSuccessful);
+            Assert.True(duties.QueryDatasByStationId(1, Day, DayEnd).Content[1].PatrolResults[2].IsPatroled);
+        }
+
+        [Fact]
+        public void Statistics_PerEmployeeAndPerRoute()
+        {
+            var invoker = new CountInfoInvoker();
+            var employees = invoker.QueryEmployeeCountInfos(1, Day, DayEnd).Content;
+            Assert.Equal(new[] { "张三" }, employees.Names);
+            Assert.Equal((6, 3, 3), (employees.DutyCounts[0], employees.PatrolledCounts[0], employees.MissedCounts[0]));
+            var routes = invoker.QueryRouteCountInfos(1, Day, Day.AddDays(1).SetEndOfDay()).Content;
+            Assert.Equal(new[] { "一号线路" }, routes.Names);
+            Assert.Equal((12, 9), (routes.DutyCounts[0], routes.MissedCounts[0]));
+        }
+
+        [Fact]
+        public void Locations_CountAndTrack()
+        {
+            var invoker = new LocationRecordInvoker();
+            Assert.Equal(new[] { (13L, 4L), (15L, 1L) }, invoker.GetCount(Day, DayEnd, 1).Content.Select(c => (c.UserId, c.RecordCount)));
+            var track = invoker.Query(Day, DayEnd, 13).Content;
+            Assert.Equal(4, track.Count);
+            Assert.All(track, p => Assert.Equal(("张三", "一号线路", "日常巡检"), (p.UserName, p.RouteName, p.PlanName)));
+            Assert.Equal(ApiResponseStatus.NONE_DATA, invoker.GetCount(Day.AddDays(1), Day.AddDays(2), 1).Status);
+        }
+
+        [Fact]
+        public async Task Attachment_Download()
+        {
+            var records = new PatrolRecordInvoker().QueryDatasWithAttachmentsByStationId(1, Day, DayEnd).Content;
+            var photo = records[0].Attachments.Single(a => a.Type == Attachment.AttachmentType_Photo);
+            var local = Path.Combine(Dir, "local", "photo.png");
+            Assert.True(await new AttachmentInvoker().DownloadAttachment(photo.Content, local));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(Dir, "files", "81_1.png")), File.ReadAllBytes(local));
+            Assert.False(await new AttachmentInvoker().DownloadAttachment("files/none.png", Path.Combine(Dir, "none.png")));
+        }
+
+        [Fact]
+        public void OperateLog_ShowsEarlierCalls()
+        {
+            Assert.True(new UserInvoker().ChangePassword(Admin.Id, "123456", "abcdef", out _));
+            new DeviceInvoker().QueryDatasByStationId(1);
+            var logs = new OperateLogInvoker().QueryDatasByStationId(1, DateTime.Now.AddMinutes(-5), DateTime.Now.AddMinutes(1)).Content;
+            Assert.Equal(new[] { "/api/v1/Devices", "/api/v1/Users", "/api/v1/Users" }, logs.Select(l => l.Url));
+            Assert.Equal(("系统管理员", "查询", "stationId=1"), (logs[0].OperatorName, logs[0].Operate, logs[0].Param));
+            Assert.Contains("currentPassword=***", logs[1].Param);
+            Assert.DoesNotContain("123456", logs[1].Param);
+        }
+
+        [Fact]
+        public void SystemInit_WipesOneResourceOfTheStation()
+        {
+            Assert.True(new EventInvoker().Init(1, out var error));
+            Assert.Equal(ApiResponseStatus.NONE_DATA, new EventInvoker().QueryDatasByStationId(1).Status);
+            Assert.True(new UserInvoker().Init(1, out error));
+            Assert.Equal(new[] { "系统管理员", "东区管理员", "王五" }, new UserInvoker().QueryDatasByStationId(1).Content.Select(u => u.Name));
+            Assert.Null(new PlanInvoker().Query(1).Content.Single().Employee);
+            LogIn("manager", "123456");
+            Assert.False(new DeviceInvoker().Init(1, out error));
+            Assert.Equal("没有访问该站点的权限", error);
         }
     }
 }

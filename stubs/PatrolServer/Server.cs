@@ -172,13 +172,14 @@ namespace PatrolServer
         Req Parse(HttpListenerRequest rq)
         {
             var seg = rq.Url.AbsolutePath.Trim('/').Split('/');
+            var at = seg.Length > 2 && seg[0] == "api" ? 2 : 0;
             var r = new Req
             {
                 Verb = rq.HttpMethod.ToUpperInvariant(),
                 Q = HttpUtility.ParseQueryString(rq.Url.Query, Encoding.UTF8),
                 Base = rq.Url.GetLeftPart(UriPartial.Authority) + "/",
-                Resource = seg.Length > 2 && seg[0] == "api" ? seg[2] : seg[0],
-                Sub = seg.Length > 3 ? seg[3] : null,
+                Resource = seg[at],
+                Sub = seg.Length > at + 1 ? seg[at + 1] : null,
             };
             using (var reader = new StreamReader(rq.InputStream, Encoding.UTF8))
                 r.Body = reader.ReadToEnd();
