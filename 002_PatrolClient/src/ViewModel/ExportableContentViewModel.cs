@@ -47,7 +47,7 @@ namespace PatrolClient.ViewModel
                 string defaultExt = "xls";
                 dialog.FileName = $"{ExportFileName}_{DateTime.Now.ToString("yyyyMMdd_HHmmss")}";// Default file name
                 dialog.DefaultExt = defaultExt;
-                dialog.Filter = string.Format("{1} files (.{0})|.{0}|All files (.)|.", defaultExt, "Excel"); // Filter files by extension
+                dialog.Filter = string.Format("{1} files (*.{0})|*.{0}|All files (*.*)|*.*", defaultExt, "Excel"); // Filter files by extension
                 dialog.FilterIndex = 1;
                 if (dialog.ShowDialog() == true)
                 {

@@ -6,6 +6,7 @@ using PatrolModel.Records;
 using PatrolWebApi;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Controls;
 
 namespace PatrolClient.ViewModel
@@ -51,7 +52,7 @@ namespace PatrolClient.ViewModel
         {
             var grid = control as Telerik.Windows.Controls.GridView.GridViewDataControl;
             var records = new List<OperateLog>();
-            foreach (ItemViewModel<OperateLog> item in grid.Items)
+            foreach (ItemViewModel<OperateLog> item in grid.Items.Cast<OperateLog>().Select(log => new ItemViewModel<OperateLog>(log)))
             {
                 if (item.IsShow)
                 {

@@ -108,7 +108,7 @@ namespace PatrolClient.ViewModel
         {
             var gridView = control as RadGridView;
             var records = new List<PatrolRecordReportModel>();
-            foreach (ItemViewModel<PatrolRecord> item in gridView.Items)
+            foreach (ItemViewModel<PatrolRecord> item in DisplayDatas.Select(pr => new ItemViewModel<PatrolRecord>(pr)))
             {
                 if (item.IsShow)
                 {

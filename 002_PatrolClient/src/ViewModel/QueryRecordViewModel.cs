@@ -136,7 +136,7 @@ namespace PatrolClient.ViewModel
                 {
                     FileName = ExportFileName + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss"),
                     DefaultExt = defaultExt,
-                    Filter = string.Format("{1} files (.{0})|.{0}|All files (.)|.", defaultExt, "Excel"),
+                    Filter = string.Format("{1} files (*.{0})|*.{0}|All files (*.*)|*.*", defaultExt, "Excel"),
                     FilterIndex = 1
                 };
                 if (dialog.ShowDialog() != true) return;
