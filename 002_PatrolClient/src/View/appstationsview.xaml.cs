@@ -16,5 +16,13 @@ namespace PatrolClient.View
 			InitializeComponent();
 			this.DataContext = AppStationsViewModel.Instance;
 		}
+
+		private void ExportView_SelectedItemChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<object> e)
+		{
+			if (e.NewValue is PatrolModel.Account.Station station)
+			{
+				AppStationsViewModel.Instance.SelectedStation = station;
+			}
+		}
 	}
 }
