@@ -30,7 +30,7 @@ gcc -shared -fPIC -O2 -o "$work/ioctlshim.so" "$here/ioctlshim.c" -ldl
 dotnet build -nologo -v q "$here/PatrolDevice.csproj" -o "$work/bin" >"$work/build.log" || { cat "$work/build.log"; exit 1; }
 
 pids=()
-trap 'for p in "${pids[@]}"; do kill "$p" 2>/dev/null || true; done; wait 2>/dev/null || true; rm -rf "$work"' EXIT
+trap 'for ((i=${#pids[@]}-1; i>=0; i--)); do kill "${pids[i]}" 2>/dev/null || true; done; wait 2>/dev/null || true; rm -rf "$work"' EXIT
 socat pty,raw,echo=0,link=/dev/ttyUSB0 "pty,raw,echo=0,link=$work/reader" & pids+=($!)
 for i in $(seq 50); do [ -e "$work/reader" ] && [ -e /dev/ttyUSB0 ] && break; sleep 0.1; done
 mono "$work/bin/PatrolDevice.exe" "$work/reader" "$here/device.txt" "$work" & pids+=($!)
