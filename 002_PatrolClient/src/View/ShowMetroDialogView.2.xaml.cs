@@ -5,7 +5,7 @@ using System.Windows.Controls;
 
 namespace PatrolClient.View
 {
-	public class ShowMetroDialogView : UserControl
+	public partial class ShowMetroDialogView : UserControl
 	{
 		public ShowMetroDialogView()
 		{

@@ -12,7 +12,7 @@ using System.Windows;
 
 namespace PatrolClient.View
 {
-	public class BasePopupView : ShowMetroDialogView, IInteractionRequestAware
+	public partial class BasePopupView : ShowMetroDialogView, IInteractionRequestAware
 	{
 		public AbstractPopupViewModel ViewModel { get; set; }
 		public System.Action _FinishInteraction { get; set; }
