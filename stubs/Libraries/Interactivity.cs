@@ -151,7 +151,12 @@ namespace System.Windows.Interactivity
             if (source == null || string.IsNullOrEmpty(name)) return;
             subscribedEvent = source.GetType().GetEvent(name);
             if (subscribedEvent == null)
+            {
+                // An unresolved (or cleared) SourceObject binding falls back to the element, which may
+                // lack the event: nothing to listen to yet. Only a set source must have the event.
+                if (SourceObject == null) return;
                 throw new ArgumentException($"{source.GetType().Name} has no event {name}");
+            }
             MethodInfo method = typeof(EventTrigger).GetMethod(nameof(HandleEvent), BindingFlags.NonPublic | BindingFlags.Instance);
             handler = Delegate.CreateDelegate(subscribedEvent.EventHandlerType, this, method);
             subscribedEvent.AddEventHandler(source, handler);

@@ -15,6 +15,9 @@ namespace PatrolClient.View
 		{
 			InitializeComponent();
 			this.DataContext = AppStationsViewModel.Instance;
+			// Screen switches drop this panel for a new one; dropping its view model too ends its
+			// popup trigger, so the shared view model's station popup opens only once.
+			Unloaded += (s, e) => DataContext = null;
 		}
 
 		private void ExportView_SelectedItemChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<object> e)
