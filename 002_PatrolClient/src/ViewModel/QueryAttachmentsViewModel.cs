@@ -42,7 +42,7 @@ namespace PatrolClient.ViewModel
 
         protected override ApiResponse<IList<PatrolRecord>> QueryDatas()
         {
-            AttachmentRecords.Clear();
+            System.Windows.Application.Current.Dispatcher.Invoke(new Action(AttachmentRecords.Clear));
             var begin = DateQueryInfo?.Begin;
             var end = DateQueryInfo?.End;
             return (Querier as PatrolRecordInvoker).QueryDatasWithAttachmentsByStationId(
