@@ -165,13 +165,7 @@ namespace PatrolServer
         }
 
         /// <summary>调用者（用户带上所在站点，供权限规则读取 Level）</summary>
-        IAuthorizeUser Me(Req r)
-        {
-            if (r.User == null) return r.Caller;
-            var me = Copy(r.User);
-            me.Station = St(me.StationId);
-            return me;
-        }
+        IAuthorizeUser Me(Req r) => r.User == null ? r.Caller : Station(r.User);
 
         User FindUser(long id) => Db.Users.Find(u => u.Id == id) ?? throw new ApiException("用户不存在");
 
