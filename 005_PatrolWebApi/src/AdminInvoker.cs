@@ -13,9 +13,7 @@ namespace PatrolWebApi
         /// </summary>
         public ApiResponse<object> Reanalysis(long stationId, DateTime begin, DateTime end)
         {
-            var nvc = DateQuery(begin, end);
-            nvc["stationId"] = stationId.ToString();
-            return ParseHttpResponse<object>(PatrolHttpClient.GetAsync(API_URI + "/reanalysis?" + nvc.ToString()));
+            return ParseHttpResponse<object>(PatrolHttpClient.GetAsync(API_URI + "/reanalysis?" + StationQuery(stationId, begin, end)));
         }
     }
 }

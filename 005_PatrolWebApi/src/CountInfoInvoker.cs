@@ -24,9 +24,7 @@ namespace PatrolWebApi
 
         private ApiResponse<CountInfo> Query(string path, long stationId, DateTime begin, DateTime end)
         {
-            var nvc = DateQuery(begin, end);
-            nvc["stationId"] = stationId.ToString();
-            return ParseHttpResponse<CountInfo>(PatrolHttpClient.GetAsync(API_URI + path + "?" + nvc.ToString()));
+            return ParseHttpResponse<CountInfo>(PatrolHttpClient.GetAsync(API_URI + path + "?" + StationQuery(stationId, begin, end)));
         }
     }
 }

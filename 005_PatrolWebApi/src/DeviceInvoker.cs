@@ -2,7 +2,6 @@
 // DELETE api/v1/Devices?Id=N; DELETE api/v1/Devices/init?stationId=N.
 using System;
 using System.Collections.Generic;
-using System.Web;
 using PatrolModel.Setting;
 
 namespace PatrolWebApi
@@ -16,9 +15,7 @@ namespace PatrolWebApi
 
         public ApiResponse<IList<Device>> QueryDatasByStationId(long stationId, DateTime? begin = null, DateTime? end = null)
         {
-            var nvc = HttpUtility.ParseQueryString(string.Empty);
-            nvc["stationId"] = stationId.ToString();
-            return GetDatas(nvc);
+            return GetDatas(StationQuery(stationId));
         }
     }
 }

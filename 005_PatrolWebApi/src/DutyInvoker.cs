@@ -15,9 +15,7 @@ namespace PatrolWebApi
 
         public ApiResponse<IList<Duty>> QueryDatasByStationId(long stationId, DateTime? begin = null, DateTime? end = null)
         {
-            var nvc = DateQuery(begin, end);
-            nvc["stationId"] = stationId.ToString();
-            return GetDatas(nvc);
+            return GetDatas(StationQuery(stationId, begin, end));
         }
     }
 }

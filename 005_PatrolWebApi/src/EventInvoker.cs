@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
-using System.Web;
 using PatrolModel.Extension;
 using PatrolModel.Setting;
 
@@ -20,9 +19,7 @@ namespace PatrolWebApi
 
         public ApiResponse<IList<Event>> QueryDatasByStationId(long stationId, DateTime? begin = null, DateTime? end = null)
         {
-            var nvc = HttpUtility.ParseQueryString(string.Empty);
-            nvc["stationId"] = stationId.ToString();
-            return GetDatas(nvc);
+            return GetDatas(StationQuery(stationId));
         }
 
         /// <summary>

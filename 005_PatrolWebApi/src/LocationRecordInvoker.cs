@@ -18,9 +18,7 @@ namespace PatrolWebApi
         /// </summary>
         public ApiResponse<IList<LocationRecordCountDto>> GetCount(DateTime begin, DateTime end, long stationId)
         {
-            var nvc = DateQuery(begin, end);
-            nvc["stationId"] = stationId.ToString();
-            return ParseHttpResponse<IList<LocationRecordCountDto>>(PatrolHttpClient.GetAsync(API_URI + "/count?" + nvc.ToString()));
+            return ParseHttpResponse<IList<LocationRecordCountDto>>(PatrolHttpClient.GetAsync(API_URI + "/count?" + StationQuery(stationId, begin, end)));
         }
 
         /// <summary>

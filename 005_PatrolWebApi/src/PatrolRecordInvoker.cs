@@ -16,9 +16,7 @@ namespace PatrolWebApi
 
         public ApiResponse<IList<PatrolRecord>> QueryDatasByStationId(long stationId, DateTime? begin = null, DateTime? end = null)
         {
-            var nvc = DateQuery(begin, end);
-            nvc["stationId"] = stationId.ToString();
-            return GetDatas(nvc);
+            return GetDatas(StationQuery(stationId, begin, end));
         }
 
         /// <summary>
@@ -26,8 +24,7 @@ namespace PatrolWebApi
         /// </summary>
         public ApiResponse<IList<PatrolRecord>> QueryDatasWithAttachmentsByStationId(long stationId, DateTime? begin, DateTime? end)
         {
-            var nvc = DateQuery(begin, end);
-            nvc["stationId"] = stationId.ToString();
+            var nvc = StationQuery(stationId, begin, end);
             nvc["withAttachments"] = true.ToString();
             return GetDatas(nvc);
         }

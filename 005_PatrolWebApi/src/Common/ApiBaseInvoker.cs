@@ -91,6 +91,16 @@ namespace PatrolWebApi
         }
 
         /// <summary>
+        /// 机构查询参数: stationId 及起止时间(为空时不传).
+        /// </summary>
+        protected static NameValueCollection StationQuery(long stationId, DateTime? begin = null, DateTime? end = null)
+        {
+            var nvc = DateQuery(begin, end);
+            nvc["stationId"] = stationId.ToString();
+            return nvc;
+        }
+
+        /// <summary>
         /// 等待应答并解析为 ApiResponse. 网络错误或应答不是 {Status,Message,Content} 时 Status 为 -1.
         /// </summary>
         protected ApiResponse<R> ParseHttpResponse<R>(Task<HttpResponseMessage> request)
