@@ -3,6 +3,7 @@
  * ScheduleMonthlys, one entry per month with its Day1..Day31 flags.
  */
 using Microsoft.Practices.Prism.Mvvm;
+using PatrolClient.Utils;
 using PatrolModel.Extension;
 using PatrolModel.Setting;
 using System;
@@ -36,7 +37,7 @@ namespace PatrolClient.ViewModel
 
         private static bool GetDay(ScheduleMonthly month, int day)
         {
-            return (bool)typeof(ScheduleMonthly).GetProperty("Day" + day).GetValue(month, null);
+            return (bool)ReflectionUtil.GetProperty(month, "Day" + day);
         }
 
         /// <summary>
