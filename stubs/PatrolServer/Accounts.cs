@@ -21,14 +21,11 @@ namespace PatrolServer
         #region stations
         Station St(long id) => Db.Stations.Find(s => s.StationId == id) ?? throw new ApiException("站点不存在");
 
+        /// <summary>站点本身及其相关上级/下级站点的 Id</summary>
+        List<long> Related(long id, bool higher, bool lower) => Graph()[id].GetRelatedStations(higher, lower).Select(s => s.StationId).ToList();
+
         /// <summary>站点及其所有下级站点</summary>
-        List<long> Subtree(long id)
-        {
-            var ids = new List<long> { id };
-            for (int i = 0; i < ids.Count; i++)
-                ids.AddRange(Db.Stations.Where(s => s.ParentStationId == ids[i]).Select(s => s.StationId));
-            return ids;
-        }
+        List<long> Subtree(long id) => Related(id, false, true);
 
         /// <summary>调用者可访问的站点范围：用户所在站点及下级，代理商名下的站点</summary>
         List<long> Scope(Req r, long stationId, bool lower = true)
@@ -296,7 +293,7 @@ namespace PatrolServer
                 case "GET":
                     {
                         var user = FindUser(r.L("userId"));
-                        var ids = Graph()[user.StationId].GetRelatedStations(true, true).Select(s => s.StationId).ToList();
+                        var ids = Related(user.StationId, true, true);
                         var template = r.B("isTemplate");
                         return List(Db.Bulletins.Where(b => b.IsTemplate == template && (b.StationId == null || ids.Contains(b.StationId.Value)))
                             .OrderByDescending(b => b.Time).Select(BulletinOut));

@@ -138,7 +138,7 @@ namespace PatrolServer
             if (r.Verb == "GET" && r.Has("relatedHigher"))
             {
                 Scope(r, r.L("stationId"));
-                var ids = Graph()[r.L("stationId")].GetRelatedStations(r.B("relatedHigher"), r.B("relatedLower")).Select(s => s.StationId).ToList();
+                var ids = Related(r.L("stationId"), r.B("relatedHigher"), r.B("relatedLower"));
                 return List(Db.Places.Where(p => ids.Contains(p.StationId)).Select(Copy));
             }
             if (r.Verb == "POST" && "batch".Equals(r.Sub, StringComparison.OrdinalIgnoreCase))
