@@ -22,17 +22,15 @@ namespace PatrolWebApi
         {
             try
             {
-                var client = PatrolHttpClient;
-                var uri = content.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || content.StartsWith("https://", StringComparison.OrdinalIgnoreCase)
-                    ? new Uri(content) : new Uri(client.BaseAddress, content);
-                using (var res = await client.GetAsync(uri, HttpCompletionOption.ResponseHeadersRead).ConfigureAwait(false))
+                // HttpClient resolves a relative content against its BaseAddress
+                using (var res = await PatrolHttpClient.GetAsync(content, HttpCompletionOption.ResponseHeadersRead).ConfigureAwait(false))
                 {
                     if (res.StatusCode != System.Net.HttpStatusCode.OK)
                     {
                         return false;
                     }
                     var dir = Path.GetDirectoryName(localPath);
-                    if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
+                    if (!string.IsNullOrEmpty(dir))
                     {
                         Directory.CreateDirectory(dir);
                     }
