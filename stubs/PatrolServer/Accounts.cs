@@ -63,7 +63,7 @@ namespace PatrolServer
             {
                 case "GET":
                     if (r.Has("agentId"))
-                        return List(Db.Stations.Where(s => s.AgentId == r.L("agentId")).Select(s => Graph()[s.StationId]));
+                        return List(Graph().Values.Where(s => s.AgentId == r.L("agentId")));
                     if (r.Has("relatedHigher"))
                     {
                         Scope(r, r.L("stationId"));
