@@ -203,7 +203,8 @@ namespace PatrolServer
                 var route = RouteOf(r, r.L("routeId"));
                 var place = r.Json<Place>();
                 place.StationId = route.StationId;
-                Check(PlaceError(place) == null, PlaceError(place));
+                var error = PlaceError(place);
+                Check(error == null, error);
                 place.Id = NewId();
                 place.Station = null;
                 Db.Places.Add(place);
