@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.Diagnostics;
 
 namespace PatrolWebApi
@@ -7,9 +6,9 @@ namespace PatrolWebApi
     public static class ApiConstant
     {
         /// <summary>
-        /// 服务器地址, 默认取自程序配置 appSettings "ServerAddress".
+        /// 服务器地址, 由程序启动时取自配置 appSettings "ServerAddress".
         /// </summary>
-        public static string SERVER_ADDRESS { get; set; } = ConfigurationManager.AppSettings["ServerAddress"];
+        public static string SERVER_ADDRESS { get; set; }
 
         /// <summary>
         /// 登录后的票据, 每次请求以请求头 AuthorizationTicket 发送.
