@@ -264,10 +264,12 @@ namespace PatrolServer
                 m.PlanId = p.Id;
                 if (!new ScheduleMonthlyVerifier().VerifyPara(m, out error)) return error;
             }
-            // 计划变更后今天及以后的值班重新生成
-            Db.Duties.RemoveAll(d => d.PlanId == p.Id && d.DutyBegin >= Now.Date);
+            DropComingDuties(p);
             return null;
         }
+
+        /// <summary>计划变更后今天及以后的值班重新生成</summary>
+        void DropComingDuties(Plan p) => Db.Duties.RemoveAll(d => d.PlanId == p.Id && d.DutyBegin >= Now.Date);
 
         Result Plans(Req r)
         {
@@ -280,7 +282,7 @@ namespace PatrolServer
                     && (weekly == null || (p.ScheduleType == Plan.TYPE_WEEKLY) == weekly)
                     && (routeId == null || p.RouteId == routeId)).Select(PlanOut));
             }
-            return Crud(r, Db.Plans, PlanError, PlanOut, p => Db.Duties.RemoveAll(d => d.PlanId == p.Id && d.DutyBegin >= Now.Date));
+            return Crud(r, Db.Plans, PlanError, PlanOut, DropComingDuties);
         }
 
         Result Schedules(Req r)
