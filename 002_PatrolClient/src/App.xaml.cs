@@ -31,7 +31,7 @@ namespace PatrolClient
             DispatcherUnhandledException += App_DispatcherUnhandledException;
             AppDomain.CurrentDomain.UnhandledException += (s, args) => Logger.Fatal("未处理的异常", args.ExceptionObject as Exception);
 
-            ApiConstant.SERVER_ADDRESS = ConfigurationManager.AppSettings["ServerAddress"] ?? ApiConstant.SERVER_ADDRESS;
+            ApiConstant.SERVER_ADDRESS = ConfigurationManager.AppSettings["ServerAddress"];
             Logger.Info("ServerAddress:" + ApiConstant.SERVER_ADDRESS);
 
             // Reads the ini file and creates the saved-account table, which the login view model
