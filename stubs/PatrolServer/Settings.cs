@@ -143,7 +143,7 @@ namespace PatrolServer
             }
             if (r.Verb == "POST" && "batch".Equals(r.Sub, StringComparison.OrdinalIgnoreCase))
                 return BatchPost(r, Db.Places, PlaceError, p => p.Card);
-            return Crud(r, Db.Places, PlaceError, deleted: p => RemovePlaces(x => x.Id == p.Id));
+            return Crud(r, Db.Places, PlaceError, deleted: p => Db.RoutePlaces.RemoveAll(x => x.PlaceId == p.Id));
         }
         #endregion
 
@@ -227,7 +227,7 @@ namespace PatrolServer
                 return new RouteVerifier().VerifyPara(x, out var error) ? null : error;
             }, x => RouteOut(x, r.B("attachPlaces")), x =>
             {
-                RemoveRoutes(o => o.Id == x.Id);
+                Db.RoutePlaces.RemoveAll(o => o.RouteId == x.Id);
                 Db.Plans.RemoveAll(p => p.RouteId == x.Id);
             });
         }
