@@ -153,7 +153,7 @@ namespace PatrolClient.ViewModel
                         case ClientVersionExtension.VersionCompareResult.HAS_UPDATE:
                             if (SettingManager.Instance.IgnoreVersion.ToString() == res.Content.LatestVersion)
                             {
-                                break;
+                                goto case ClientVersionExtension.VersionCompareResult.LATEST;
                             }
                             LatestVersion = res.Content.LatestVersion;
                             //propose update
