@@ -1,6 +1,7 @@
 /*
  * Stands in for Telerik UI for WPF, the other controls: each is the WPF control of the same kind.
- * RadCalendar is a Calendar with a selectable date range and Telerik's selection modes,
+ * RadCalendar is a Calendar with a selectable date range and Telerik's selection modes (in Multiple a
+ * click adds or removes one day),
  * RadDateTimePicker a DatePicker with a nullable SelectedValue, RadWatermarkTextBox a TextBox that
  * shows WatermarkContent while empty.
  */
@@ -77,6 +78,13 @@ namespace Telerik.Windows.Controls
                 if (v is CalendarDayButton button && button.DataContext is DateTime day &&
                     (day.Date < SelectableDateStart?.Date || day.Date > SelectableDateEnd?.Date))
                 {
+                    e.Handled = true;
+                    return;
+                }
+                // Multiple: a click adds or removes that one day and keeps the others (a Calendar in range mode would replace them all).
+                if (v is CalendarDayButton dayButton && dayButton.DataContext is DateTime date && SelectionMode == DateSelectionMode.Multiple)
+                {
+                    if (!SelectedDates.Remove(date.Date)) SelectedDates.Add(date.Date);
                     e.Handled = true;
                     return;
                 }
