@@ -1,5 +1,7 @@
 using DravaRo;
 using DravaRo.Flows;
+using PatrolModel.Extention;
+using PatrolWebApi;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,8 +22,8 @@ namespace PatrolTests
         }
     }
 
-    /// <summary>The client's device jobs through SerialPortUtil and SerialPortManager, against the stand-in.</summary>
-    public class DeviceTests : IDisposable
+    /// <summary>The client's device jobs through SerialPortUtil and SerialPortManager, against the stand-in (and the server stand-in for the upload).</summary>
+    public class DeviceTests : ServerTestBase
     {
         public static readonly string Dir = Environment.GetEnvironmentVariable("PATROL_DEVICE_DIR");
         const string TimeFormat = "yyyy-MM-dd HH:mm:ss";
@@ -31,9 +33,10 @@ namespace PatrolTests
             SerialPortManager.Instance.SetBautRate(9600);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             SerialPortManager.Instance.CloseDevicePort();
+            base.Dispose();
         }
 
         static WriteFlow Run(WriteFlow flow)
@@ -57,7 +60,7 @@ namespace PatrolTests
         }
 
         [DeviceFact]
-        public void ReadPatrolRecordsThenClear()
+        public void ReadPatrolRecords_UploadThenClear()
         {
             var expected = State("patrol");
             Assert.NotEmpty(expected);
@@ -68,6 +71,14 @@ namespace PatrolTests
             Assert.Equal(expected.Count, count);
             Assert.Equal(expected, records.Select(r => "patrol " + r.Time.ToString(TimeFormat) + " " + r.Card));
             Assert.All(records, r => Assert.Equal(Id, r.Device));
+
+            // The reader is a device of the seed's station 东区一队: its records upload there as patrol records.
+            LogIn("yidui", "123456");
+            var invoker = new CardRecordInvoker();
+            Assert.True(invoker.CanPostDeviceRecord(Id).IsSuccessful);
+            var uploaded = invoker.PostUsbRecords(records.Select(r => CardRecordExtension.CreateUsbRfidRecord(r.Time, r.Card, r.Device)).ToList()).Content;
+            Assert.Equal(new[] { "大门", "仓库", "机房" }, uploaded.Select(r => r.PlaceName));
+            Assert.All(uploaded, r => Assert.Equal(("张三", "一号线路"), (r.EmployeeName, r.RouteName)));
 
             Assert.True(Run(new ClearPatrolRecord()).Check(-1));
             Assert.Empty(State("patrol"));

@@ -51,7 +51,7 @@ namespace PatrolTests
             return response;
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             Server.Stop();
             ApiConstant.AuthorizationTicket = null;
@@ -71,6 +71,7 @@ namespace PatrolTests
             Assert.False(bad.IsSuccessful);
             Assert.Equal("站点编号、账号或密码错误", bad.Message);
             Assert.Null(bad.Content);
+            Assert.Equal("站点编号、账号或密码错误", new UserInvoker().Login("", "admin", "123456", "2.3.0").Message);
             // no ticket, no data
             Assert.Equal(ApiResponseStatus.FAILED, new RouteInvoker().Query(1).Status);
         }
@@ -88,11 +89,11 @@ namespace PatrolTests
         public void Users_ByStationAndRole()
         {
             var invoker = new UserInvoker();
-            Assert.Equal(new[] { "张三", "李四" }, invoker.Query(1, false, false, true, includeChildStations: false).Content.Select(u => u.Name));
+            Assert.Equal(new[] { "张三", "李四", "王五" }, invoker.Query(4, false, false, true, includeChildStations: false).Content.Select(u => u.Name));
             var all = invoker.QueryDatasByStationId(1).Content;
-            Assert.Equal(new[] { "系统管理员", "东区管理员", "张三", "李四", "王五" }, all.Select(u => u.Name));
-            Assert.Equal(2, all.Single(u => u.Name == "王五").Station.Level);
-            Assert.Equal(ApiResponseStatus.NONE_DATA, invoker.Query(3).Status);
+            Assert.Equal(new[] { "系统管理员", "东区管理员", "西区管理员", "一队管理员", "张三", "李四", "王五" }, all.Select(u => u.Name));
+            Assert.Equal(3, all.Single(u => u.Name == "王五").Station.Level);
+            Assert.Equal(ApiResponseStatus.NONE_DATA, invoker.Query(3, false, false, true).Status);
         }
 
         [Fact]
@@ -115,14 +116,16 @@ namespace PatrolTests
             user.UserInfo.Card = "XYZ";
             Assert.Equal("卡号必须为10位16进制字符", invoker.PostData(user).Message);
             user.UserInfo.Card = "AA00000009";
+            Assert.Equal("巡检员只能属于末级站点", invoker.PostData(user).Message);
+            user.StationId = 4;
             var created = invoker.PostData(user).Content;
             created.Name = "赵老六";
             Assert.Equal("赵老六", invoker.PutData(created).Content.Name);
-            Assert.Contains(invoker.QueryPatrollers(2).Content, u => u.Name == "赵老六" && u.UserInfo.Card == "AA00000009");
+            Assert.Contains(invoker.QueryPatrollers(4).Content, u => u.Name == "赵老六" && u.UserInfo.Card == "AA00000009");
             user.Account = "admin";
             Assert.Equal("账号已存在", invoker.PostData(user).Message);
             Assert.True(invoker.DeleteData(created.KeyName, created.KeyValue).IsSuccessful);
-            Assert.DoesNotContain(invoker.QueryPatrollers(2).Content, u => u.Id == created.Id);
+            Assert.DoesNotContain(invoker.QueryPatrollers(4).Content, u => u.Id == created.Id);
             Assert.Equal("没有删除该用户的权限", invoker.DeleteData("Id", Admin.Id).Message);
         }
 
@@ -136,14 +139,14 @@ namespace PatrolTests
 
             var batch = invoker.PostRoutePlaces(51, new List<Place>
             {
-                new Place(PlaceType.RFID) { Name = "水泵房", Card = "00000000A1", StationId = 1 },
-                new Place(PlaceType.RFID) { Name = "新大门", Card = "0000000001", StationId = 1 },
+                new Place(PlaceType.RFID) { Name = "水泵房", Card = "00000000A1", StationId = 4 },
+                new Place(PlaceType.RFID) { Name = "新大门", Card = "0000000001", StationId = 4 },
             });
             Assert.False(batch.IsSuccessful);
             var errors = JsonConvert.DeserializeObject<List<BatchPostResponse>>(batch.Message);
             Assert.Equal("0000000001", errors.Single().Card);
             Assert.Equal(3, invoker.Query(1).Content.Single(r => r.Id == 51).Places.Count);
-            Assert.True(invoker.PostRoutePlaces(51, new List<Place> { new Place(PlaceType.RFID) { Name = "水泵房", Card = "00000000a1", StationId = 1 } }).IsSuccessful);
+            Assert.True(invoker.PostRoutePlaces(51, new List<Place> { new Place(PlaceType.RFID) { Name = "水泵房", Card = "00000000a1", StationId = 4 } }).IsSuccessful);
 
             var places = invoker.Query(1).Content.Single(r => r.Id == 51).Places.Reverse().ToList();
             Assert.True(invoker.ResetRoutePlacesOrder(51, places).IsSuccessful);
@@ -181,11 +184,11 @@ namespace PatrolTests
                 f.Content = "今晚加强巡逻";
             var bulletin = new Bulletin { Name = "通知", Publisher = Admin.Name, Time = DateTime.Now, StationId = 2, FormInfos = template.FormInfos };
             Assert.True(invoker.PostData(bulletin).IsSuccessful);
-            var listed = invoker.GetBulletin(Admin.Id, false).Content.Single();
+            var listed = invoker.GetBulletin(Admin.Id, false).Content.Single(b => b.Name == "通知");
             Assert.Equal("东区", listed.Station.Name);
             Assert.Equal("今晚加强巡逻", listed.FormInfos.First().Content);
             Assert.True(invoker.DeleteData("ID", listed.Id).IsSuccessful);
-            Assert.Equal(ApiResponseStatus.NONE_DATA, invoker.GetBulletin(Admin.Id, false).Status);
+            Assert.DoesNotContain(invoker.GetBulletin(Admin.Id, false).Content, b => b.Name == "通知");
         }
 
         [Fact]
@@ -194,7 +197,7 @@ namespace PatrolTests
             ApiConstant.AuthorizationTicket = null;
             var invoker = new VersionInvoker();
             var version = invoker.QueryLatestVersion().Content;
-            Assert.Equal("2.3.0", version.LatestVersion);
+            Assert.Equal("2.3.0.0", version.LatestVersion);
             Assert.Equal("新增巡检统计图表/n修复已知问题", version.Description);
             var name = await invoker.DownloadLatestVersion(Path.Combine(Dir, "dl"));
             Assert.Equal("PatrolClient_2.3.0.zip", name);
@@ -215,8 +218,10 @@ namespace PatrolTests
         public void Device_RegisterAndReadBack()
         {
             var invoker = new DeviceInvoker();
-            Assert.True(invoker.PostData(new Device { StationId = 2, DeviceId = "0000abcd02", Desc = "东区巡检机" }).IsSuccessful);
-            Assert.Equal("0000ABCD02", invoker.QueryDatasByStationId(2).Content.Single().DeviceId);
+            Assert.True(invoker.PostData(new Device { StationId = 4, DeviceId = "0000abcd02", Desc = "三号巡检机" }).IsSuccessful);
+            var listed = invoker.QueryDatasByStationId(2).Content;
+            Assert.Equal(new[] { "0000ABCD01", "0102030405", "0000ABCD02" }, listed.Select(d => d.DeviceId));
+            Assert.All(listed, d => Assert.Equal("东区一队", d.Station.Name));
             Assert.Equal("该巡检机已被注册", invoker.PostData(new Device { StationId = 3, DeviceId = "0000ABCD01" }).Message);
         }
 
@@ -239,6 +244,7 @@ namespace PatrolTests
         [Fact]
         public void CardRecords_OnlyFromRegisteredDevice_BecomePatrolRecords()
         {
+            LogIn("yidui", "123456");
             var invoker = new CardRecordInvoker();
             Assert.Equal("巡检机FFFFFFFFFF未在本站点注册", invoker.CanPostDeviceRecord("FFFFFFFFFF").Message);
             Assert.True(invoker.CanPostDeviceRecord("0000abcd01").IsSuccessful);
@@ -253,9 +259,11 @@ namespace PatrolTests
             Assert.Equal("门窗未关", records[0].GetTextEvents());
             // repeats within the station's interval (5 minutes) are dropped; the settings screen changes the interval
             Assert.Empty(invoker.PostUsbRecords(new List<CardRecord> { Read(t.AddMinutes(12), "0000000002") }).Content);
-            var info = Admin.Station.StationInfo;
+            LogIn("admin", "123456");
+            var info = new StationInvoker().QueryDatasByStationId(4).Content.Single().StationInfo;
             info.PatrolRecordSaveIntervals = 0;
             Assert.Equal(0, new StationInfoInvoker().PutData(info).Content.PatrolRecordSaveIntervals);
+            LogIn("yidui", "123456");
             Assert.Single(invoker.PostUsbRecords(new List<CardRecord> { Read(t.AddMinutes(12), "0000000002") }).Content);
         }
 
@@ -275,8 +283,8 @@ namespace PatrolTests
             Assert.Equal(new[] { "大门", "仓库" }, invoker.QueryDatasByStationId(1, Day.AddHours(8), Day.AddHours(9)).Content.Select(r => r.PlaceName));
             var withAttachments = invoker.QueryDatasWithAttachmentsByStationId(1, Day, DayEnd).Content;
             Assert.Equal(new long[] { 81, 83 }, withAttachments.Select(r => r.Id));
-            Assert.Equal("总部", withAttachments[0].Station.Name);
-            Assert.Equal(ApiResponseStatus.NONE_DATA, invoker.QueryDatasByStationId(2, Day, DayEnd).Status);
+            Assert.Equal("东区一队", withAttachments[0].Station.Name);
+            Assert.Equal(ApiResponseStatus.NONE_DATA, invoker.QueryDatasByStationId(3, Day, DayEnd).Status);
         }
 
         [Fact]
@@ -293,11 +301,12 @@ namespace PatrolTests
         public void Reanalysis_AfterLateUpload()
         {
             var duties = new DutyInvoker();
-            Assert.False(duties.QueryDatasByStationId(1, Day, DayEnd).Content[1].PatrolResults[2].IsPatroled);
+            LogIn("yidui", "123456");
+            Assert.False(duties.QueryDatasByStationId(4, Day, DayEnd).Content[1].PatrolResults[2].IsPatroled);
             Assert.Single(new CardRecordInvoker().PostUsbRecords(new List<CardRecord> { Read(Day.AddHours(11), "0000000003") }).Content);
-            Assert.False(duties.QueryDatasByStationId(1, Day, DayEnd).Content[1].PatrolResults[2].IsPatroled);
-            Assert.True(new AdminInvoker().Reanalysis(1, Day, DayEnd).IsSuccessful);
-            Assert.True(duties.QueryDatasByStationId(1, Day, DayEnd).Content[1].PatrolResults[2].IsPatroled);
+            Assert.False(duties.QueryDatasByStationId(4, Day, DayEnd).Content[1].PatrolResults[2].IsPatroled);
+            Assert.True(new AdminInvoker().Reanalysis(4, Day, DayEnd).IsSuccessful);
+            Assert.True(duties.QueryDatasByStationId(4, Day, DayEnd).Content[1].PatrolResults[2].IsPatroled);
         }
 
         [Fact]
@@ -349,10 +358,10 @@ namespace PatrolTests
         [Fact]
         public void SystemInit_WipesOneResourceOfTheStation()
         {
-            Assert.True(new EventInvoker().Init(1, out var error));
+            Assert.True(new EventInvoker().Init(4, out var error));
             Assert.Equal(ApiResponseStatus.NONE_DATA, new EventInvoker().QueryDatasByStationId(1).Status);
-            Assert.True(new UserInvoker().Init(1, out error));
-            Assert.Equal(new[] { "系统管理员", "东区管理员", "王五" }, new UserInvoker().QueryDatasByStationId(1).Content.Select(u => u.Name));
+            Assert.True(new UserInvoker().Init(4, out error));
+            Assert.Equal(new[] { "系统管理员", "东区管理员", "西区管理员", "一队管理员" }, new UserInvoker().QueryDatasByStationId(1).Content.Select(u => u.Name));
             Assert.Null(new PlanInvoker().Query(1).Content.Single().Employee);
             LogIn("manager", "123456");
             Assert.False(new DeviceInvoker().Init(1, out error));

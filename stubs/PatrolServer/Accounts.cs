@@ -171,7 +171,7 @@ namespace PatrolServer
             switch (r.Verb)
             {
                 case "GET":
-                    if (r.Has("code"))
+                    if (r.Q["code"] != null)
                     {
                         var stations = Db.Stations.Where(s => s.Code == r.Q["code"]).Select(s => s.StationId).ToList();
                         var user = Db.Users.Find(u => stations.Contains(u.StationId) && u.Account == r.Q["account"]);
@@ -204,6 +204,7 @@ namespace PatrolServer
                         var user = r.Json<User>();
                         Check(new UserVerifier().VerifyPara(user, out var error), error);
                         var code = St(user.StationId).Code;
+                        Check(user.RoleType != Role.Patroller || St(user.StationId).IsFinalStation, "巡检员只能属于末级站点");
                         Scope(r, user.StationId);
                         Check(!Db.Users.Any(u => u.Account == user.Account && u.Id != user.Id && St(u.StationId).Code == code), "账号已存在");
                         var old = r.Verb == "PUT" ? FindUser(user.Id) : null;
@@ -252,7 +253,7 @@ namespace PatrolServer
 
         Result Agents(Req r)
         {
-            if (r.Has("code"))
+            if (r.Q["code"] != null)
             {
                 var agent = Db.Agents.Find(a => a.Code == r.Q["code"] && a.Account == r.Q["account"]);
                 Check(agent != null && MD5Extension.ParseToMD5(agent.Password, Salt) == r.Q["passwordMD5"], "代理商编号、账号或密码错误");

@@ -120,7 +120,7 @@ namespace PatrolServer
                 return Ok(null, $"上传{hits.Count}条撞击记录");
             }
             var ids = Scope(r, r.L("stationId"));
-            return List(Db.HitRecords.Where(h => ids.Contains(h.StationId) && InRange(r, h.Time)).OrderByDescending(h => h.Time).Select(Copy));
+            return List(Db.HitRecords.Where(h => ids.Contains(h.StationId) && InRange(r, h.Time)).OrderByDescending(h => h.Time).Select(h => WithStation(Copy(h))));
         }
 
         bool InRange(Req r, DateTime time) => (!r.Has("begin") || time >= r.D("begin")) && (!r.Has("end") || time <= r.D("end"));

@@ -195,7 +195,7 @@ namespace PatrolServer
                 return FileOf(Path.GetFileName(r.Sub ?? ""));
             if (!handlers.TryGetValue(r.Resource, out var handler))
                 throw new ApiException("未知的接口: " + r.Resource);
-            var anonymous = Is(r.Resource, "Version") || (r.Verb == "GET" && r.Has("code") && (Is(r.Resource, "Users") || Is(r.Resource, "Agents")));
+            var anonymous = Is(r.Resource, "Version") || (r.Verb == "GET" && r.Q["code"] != null && (Is(r.Resource, "Users") || Is(r.Resource, "Agents")));
             if (r.Caller == null && !anonymous)
                 throw new ApiException("未登录或登录已失效,请重新登录");
             if (r.Verb == "DELETE" && "init".Equals(r.Sub, StringComparison.OrdinalIgnoreCase))

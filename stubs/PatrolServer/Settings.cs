@@ -32,7 +32,7 @@ namespace PatrolServer
         /// <summary>机构数据的增删改查：GET ?stationId, POST/PUT 实体, DELETE ?Id</summary>
         Result Crud<T>(Req r, List<T> list, Func<T, string> check, Func<T, object> output = null, Action<T> deleted = null) where T : class, IStationData
         {
-            output = output ?? Copy;
+            output = output ?? (x => WithStation(Copy(x)));
             switch (r.Verb)
             {
                 case "GET":
@@ -64,6 +64,13 @@ namespace PatrolServer
                     }
             }
             throw new ApiException("不支持的请求");
+        }
+
+        /// <summary>列表中的数据带上所属站点（不含下级站点）</summary>
+        T WithStation<T>(T x) where T : class, IStationData
+        {
+            typeof(T).GetProperty("Station").SetValue(x, Plain(x.StationId));
+            return x;
         }
 
         /// <summary>批量新增，任一卡号出错则全部不保存，Message 为 [{Card,Error}] 的 JSON</summary>
@@ -157,7 +164,7 @@ namespace PatrolServer
 
         object RouteOut(Route route, bool attachPlaces)
         {
-            var o = Copy(route);
+            var o = WithStation(Copy(route));
             o.Places = attachPlaces ? PlacesOf(route.Id) : new List<Place>();
             return o;
         }
