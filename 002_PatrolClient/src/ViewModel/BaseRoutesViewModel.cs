@@ -103,6 +103,7 @@ namespace PatrolClient.ViewModel
             if (route.Places.Count > 0) {
                 PlaceSortWindow window = new PlaceSortWindow(route);
                 window.ShowDialog();
+                LoadDatas();
             } else {
                 ShowMessageDialog.Invoke("该线路中还没有巡检点,暂时不需要排序哦", "请先添加巡检点...");
             }
