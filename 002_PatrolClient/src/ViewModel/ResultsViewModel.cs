@@ -239,6 +239,8 @@ namespace PatrolClient.ViewModel
                                             
                                             Source = pr
                                         };
+                                        // 巡检详情从结果的 Duty 读取计划和线路
+                                        pr.Duty = duty;
                                         result.SetPlanTime(duty.DutyBegin, duty.DutyEnd);
                                         result.SetPatrolTime(pr.PatrolRecord?.PlaceTime);
                                         return result;
