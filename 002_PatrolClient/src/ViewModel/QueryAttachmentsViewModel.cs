@@ -88,6 +88,7 @@ namespace PatrolClient.ViewModel
             DateQueryInfo = new DateQueryInfo(DateTime.Now.SetBeginOfMonth().SetBeginOfDay(),
                 DateTime.Now.SetEndOfDay(), () => CQuery.RaiseCanExecuteChanged());
             LoadDatas();
+            CQuery.RaiseCanExecuteChanged();
         }
 
         private bool CanQuery()

@@ -83,6 +83,7 @@ namespace PatrolClient.ViewModel
                 () => CQuery.RaiseCanExecuteChanged());
             if (SettingManager.Instance.AutoQuery)
                 LoadDatas();
+            CQuery.RaiseCanExecuteChanged();
         }
 
         private bool CanQuery()

@@ -275,6 +275,7 @@ namespace PatrolClient.ViewModel
             {
                 LoadDatas();
             }
+            CQuery.RaiseCanExecuteChanged();
         }
         protected override string ExportFileName => Load("MenuQueryResult");
 
