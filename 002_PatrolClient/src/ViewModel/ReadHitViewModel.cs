@@ -73,6 +73,7 @@ namespace PatrolClient.ViewModel
                     h.Station = MainWindowViewModel.UserStation;
                     Datas.Add(h);
                 });
+                UpdateExportStatus();
             }
             else
             {
@@ -137,6 +138,9 @@ namespace PatrolClient.ViewModel
         }
 
         protected override string ExportFileName => LanLoader.Load("MenuQueryReadHit");
+
+        // 表格显示的是 Datas
+        public override bool CanExport => Datas?.Count > 0;
 
         public override void Print(Control control)
         {
