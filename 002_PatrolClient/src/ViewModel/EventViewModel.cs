@@ -113,8 +113,8 @@ namespace PatrolClient.ViewModel
             var events = (control as GridViewDataControl).Items.Cast<Event>().ToList();
             StiReportUtil.ShowSimpleListReport<Event>(
                 "Events.mrt", events,
-                LanLoader.Load("FrequencePrintTitle"),
-                LanLoader.Load("FrequencePrintMessage", events.Count)
+                LanLoader.Load("EventPrintTitle"),
+                LanLoader.Load("EventPrintMessage", events.Count)
 
                 );
         }
