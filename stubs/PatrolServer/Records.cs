@@ -140,9 +140,8 @@ namespace PatrolServer
 
         PatrolRecord RecordOut(PatrolRecord p)
         {
-            var o = Copy(p);
+            var o = WithStation(Copy(p));
             o.Attachments = (p.Attachments ?? new List<Attachment>()).Select(a => AttachmentOut(a, baseUrl)).ToList();
-            o.Station = Plain(p.StationId);
             return o;
         }
 
