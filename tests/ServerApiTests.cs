@@ -204,6 +204,8 @@ namespace PatrolTests
             var bytes = File.ReadAllBytes(Path.Combine(Dir, "dl") + "\\" + name);
             Assert.Equal(new FileInfo(Path.Combine(Dir, "files", name)).Length, bytes.Length);
             Assert.Equal("PK", System.Text.Encoding.ASCII.GetString(bytes, 0, 2));
+            // a download that fails on the way (here: the folder cannot be made, a file has its name) gives no file name
+            Assert.Null(await invoker.DownloadLatestVersion(Path.Combine(Dir, "data.json", "dl")));
         }
     }
 

@@ -35,13 +35,14 @@ namespace PatrolWebApi
         {
             string fileName = null;
             HttpClient client = new HttpClient() { BaseAddress = new Uri(ApiConstant.SERVER_ADDRESS), Timeout=TimeSpan.FromMinutes(2)};
+            HttpResponseMessage res = null;
             try
             {
-                var res =
+                res =
             await client.GetAsync(API_URI + "/download?platform=windows", HttpCompletionOption.ResponseHeadersRead).ConfigureAwait(false);
                 if (res.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    fileName = Path.GetFileName(res.Content.Headers.ContentDisposition.FileName);
+                    fileName = Path.GetFileName(res.Content.Headers.ContentDisposition.FileName.Trim('"'));
                 }
                 else
                 {
@@ -81,6 +82,12 @@ namespace PatrolWebApi
             catch (Exception ex)
             {
                 ApiDBug.w(ex);
+                fileName = null;
+            }
+            finally
+            {
+                res?.Dispose();
+                client.Dispose();
             }
 
             return fileName;

@@ -242,7 +242,7 @@ namespace PatrolServer
             if (result.File != null)
             {
                 resp.ContentType = "application/octet-stream";
-                resp.AddHeader("Content-Disposition", "attachment; filename=" + Path.GetFileName(result.File));
+                resp.AddHeader("Content-Disposition", "attachment; filename=\"" + Path.GetFileName(result.File) + "\"");
                 using (var fs = File.OpenRead(result.File))
                 {
                     resp.ContentLength64 = fs.Length;
