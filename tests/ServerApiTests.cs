@@ -156,6 +156,16 @@ namespace PatrolTests
         }
 
         [Fact]
+        public void Places_BatchWithRouteId_JoinTheRoute()
+        {
+            var invoker = new PlaceInvoker();
+            Assert.True(invoker.BatchPost(new List<Place> { new Place(PlaceType.RFID) { Name = "配电房", Card = "00000000B1", StationId = 4 } }, 51).IsSuccessful);
+            Assert.True(invoker.BatchPost(new List<Place> { new Place(PlaceType.RFID) { Name = "车库", Card = "00000000B2", StationId = 4 } }, null).IsSuccessful);
+            Assert.Equal(new[] { "大门", "仓库", "机房", "配电房" }, invoker.Query(51).Content.Select(p => p.Name));
+            Assert.Contains(invoker.QueryByStationId(4).Content, p => p.Name == "车库");
+        }
+
+        [Fact]
         public void Plan_WithSchedules_SavedAndReadBack()
         {
             var invoker = new PlanInvoker();

@@ -56,7 +56,7 @@ namespace PatrolWebApi
         /// </summary>
         public ApiResponse<IList<PatrolModel.Extension.BatchPostResponse>> BatchPost(IList<Place> places, long? routeId)
         {
-            return ParseHttpResponse<IList<BatchPostResponse>>(PatrolHttpClient.PostAsJsonAsync<IList<Place>>(API_URI + "/batch", places));
+            return ParseHttpResponse<IList<BatchPostResponse>>(PatrolHttpClient.PostAsJsonAsync<IList<Place>>(API_URI + "/batch" + (routeId.HasValue ? "?routeId=" + routeId : ""), places));
         }
 
         #endregion

@@ -149,7 +149,10 @@ namespace PatrolServer
                 return List(Db.Places.Where(p => ids.Contains(p.StationId)).Select(Copy));
             }
             if (r.Verb == "POST" && "batch".Equals(r.Sub, StringComparison.OrdinalIgnoreCase))
-                return BatchPost(r, Db.Places, PlaceError, p => p.Card);
+            {
+                var route = r.Has("routeId") ? RouteOf(r, r.L("routeId")) : null;
+                return BatchPost(r, Db.Places, PlaceError, p => p.Card, p => { if (route != null) AddToRoute(route.Id, p); });
+            }
             return Crud(r, Db.Places, PlaceError, deleted: p => Db.RoutePlaces.RemoveAll(x => x.PlaceId == p.Id));
         }
         #endregion
