@@ -44,6 +44,7 @@ namespace PatrolUpdater
                 if (item.ProcessName.Contains("PatrolClient") && !item.ProcessName.Contains("PatrolClientUpdater"))
                 {
                     item.Kill();
+                    item.WaitForExit();
                 }
             }
         }
