@@ -12,7 +12,7 @@ namespace PatrolWebApi.Dto
         /// </summary>
         [Required(ErrorMessage = "请输入开始日期")]
         [Description("开始日期")]
-        public DateTime Begin { get; set; }
+        public DateTime? Begin { get; set; }
 
 
         /// <summary>
@@ -20,7 +20,7 @@ namespace PatrolWebApi.Dto
         /// </summary>
         [Required(ErrorMessage = "请输入结束日期")]
         [Description("结束日期")]
-        public DateTime End { get; set; }
+        public DateTime? End { get; set; }
 
 
         #region IValidatebleObject成员
