@@ -258,6 +258,8 @@ namespace PatrolTests
             Assert.Equal(new long[] { 3, 2, 1 }, Ids(leaf.GetRelatedStations(true, false)));
             Assert.Equal(new long[] { 2, 1, 3 }, Ids(mid.GetRelatedStations(true, true)));
             Assert.Equal(new long[] { 2, 1 }, Ids(leaf.GetRelatedStations(true, true, false)));
+            Assert.Equal(new long[] { 2, 4, 3 }, Ids(top.GetRelatedStations(false, true, false)));
+            Assert.Equal(new long[] { 1, 3 }, Ids(mid.GetRelatedStations(true, true, false)));
             Assert.Throws<Exception>(() => ((Station)null).GetRelatedStations(true, true));
         }
 

@@ -104,7 +104,7 @@ namespace PatrolModel.Extension
                 int curLevel = station.Level;
                 while (curLevel < station.MaxLevel)
                 {
-                    var subStations = stations.Where(s => s.Level == curLevel).SelectMany(s => s.ChildStations).ToList();
+                    var subStations = (curLevel == station.Level ? new[] { station } : stations.Where(s => s.Level == curLevel)).SelectMany(s => s.ChildStations).ToList();
                     stations.AddRange(subStations);
                     curLevel++;
                 }
