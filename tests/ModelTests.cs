@@ -104,6 +104,20 @@ namespace PatrolTests
         }
 
         [Fact]
+        public void Plan_EqualsAndHashCode_FollowTheContent()
+        {
+            var a = new Plan { Id = 1, StationId = 4, ScheduleWeekly = new ScheduleWeekly { PlanId = 1, Monday = true } };
+            var b = (Plan)a.Clone();
+            b.Station = new Station { StationId = 4 };
+            b.ScheduleWeekly = new ScheduleWeekly { PlanId = 1, Monday = true, Plan = b };
+            Assert.True(a.Equals(b));
+            Assert.Equal(a.GetHashCode(), b.GetHashCode());
+            Assert.Equal(a.ScheduleWeekly.GetHashCode(), b.ScheduleWeekly.GetHashCode());
+            b.ScheduleWeekly.Friday = true;
+            Assert.False(a.Equals(b));
+        }
+
+        [Fact]
         public void CardRecord_Factories()
         {
             var t = new DateTime(2024, 5, 1, 8, 30, 0);

@@ -97,7 +97,7 @@ namespace PatrolModel.Setting
                 switch (ScheduleType)
                 {
                     case TYPE_WEEKLY:
-                        return ScheduleWeekly == other.ScheduleWeekly;
+                        return Equals(ScheduleWeekly, other.ScheduleWeekly);
                     case TYPE_MONTHLY:
                         if (ScheduleMonthlys?.Count != other.ScheduleMonthlys?.Count) return false;
                         if (ScheduleMonthlys?.Count > 0)
@@ -120,7 +120,6 @@ namespace PatrolModel.Setting
         {
             var hashCode = -963046148;
             hashCode = hashCode * -1521134295 + Id.GetHashCode();
-            hashCode = hashCode * -1521134295 + EqualityComparer<Station>.Default.GetHashCode(Station);
             hashCode = hashCode * -1521134295 + StationId.GetHashCode();
             hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(Name);
             hashCode = hashCode * -1521134295 + BeginDate.GetHashCode();

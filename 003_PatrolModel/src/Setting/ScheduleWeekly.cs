@@ -52,7 +52,6 @@ namespace PatrolModel.Setting
             hashCode = hashCode * -1521134295 + Friday.GetHashCode();
             hashCode = hashCode * -1521134295 + Saturday.GetHashCode();
             hashCode = hashCode * -1521134295 + Sunday.GetHashCode();
-            hashCode = hashCode * -1521134295 + EqualityComparer<Plan>.Default.GetHashCode(Plan);
             hashCode = hashCode * -1521134295 + PlanId.GetHashCode();
             return hashCode;
         }
