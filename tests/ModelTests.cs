@@ -17,21 +17,31 @@ namespace PatrolTests
 {
     public class ModelTests
     {
-        static User U(long id, int role, int level) => new User { Id = id, RoleType = role, Station = new Station { Level = level } };
+        /// <summary>A user at station 1 总部 (Level 1), 2 东区 or 3 西区 (Level 2, under 1) or 4 东区一队 (Level 3, under 2), as in the server seed.</summary>
+        static User U(long id, int role, long station)
+        {
+            var top = new Station { StationId = 1, Level = 1 };
+            var east = new Station { StationId = 2, Level = 2, ParentStation = top };
+            var stations = new[] { top, east, new Station { StationId = 3, Level = 2, ParentStation = top }, new Station { StationId = 4, Level = 3, ParentStation = east } };
+            return new User { Id = id, RoleType = role, StationId = station, Station = stations[station - 1] };
+        }
 
         static string Err<T>(BaseParameterVerifier<T> v, T data) where T : class => v.VerifyPara(data, out var e) ? null : e;
 
         [Theory]
-        [InlineData(Role.SystemManager, 2, Role.Manager, 2, true, true, true)]    // same level: the smaller role number decides
+        [InlineData(Role.SystemManager, 2, Role.Manager, 2, true, true, true)]    // same station: the smaller role number decides
         [InlineData(Role.Manager, 2, Role.Manager, 2, false, false, false)]
-        [InlineData(Role.Manager, 3, Role.Patroller, 1, false, true, true)]      // role outranks: edit/delete anywhere, add only by station
-        [InlineData(Role.Manager, 1, Role.Manager, 2, true, true, true)]         // higher station
-        [InlineData(Role.Manager, 3, Role.Manager, 2, false, false, false)]      // lower station
+        [InlineData(Role.Manager, 4, Role.Patroller, 4, true, true, true)]
+        [InlineData(Role.Manager, 4, Role.Patroller, 1, false, false, false)]     // a higher station, whatever the role
+        [InlineData(Role.Manager, 1, Role.Manager, 2, true, true, true)]         // a station below
+        [InlineData(Role.Manager, 2, Role.Patroller, 4, true, true, true)]
+        [InlineData(Role.Manager, 3, Role.Patroller, 4, false, false, false)]     // deeper, but in another branch
+        [InlineData(Role.Manager, 4, Role.Manager, 2, false, false, false)]      // a higher station
         [InlineData(Role.Patroller, 1, Role.Patroller, 2, false, false, false)]  // not a manager
-        public void Permissions_FollowRoleAndStationLevel(int role, int level, int targetRole, int targetLevel, bool add, bool edit, bool delete)
+        public void Permissions_FollowRoleAndStationTree(int role, long station, int targetRole, long targetStation, bool add, bool edit, bool delete)
         {
-            var me = U(1, role, level);
-            var target = U(2, targetRole, targetLevel);
+            var me = U(1, role, station);
+            var target = U(2, targetRole, targetStation);
             Assert.Equal(add, me.CanAdd(target));
             Assert.Equal(edit, me.CanEdit(target));
             Assert.Equal(delete, me.CanDelete(target));

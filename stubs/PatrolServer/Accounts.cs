@@ -236,10 +236,11 @@ namespace PatrolServer
             throw new ApiException("不支持的请求");
         }
 
+        /// <summary>用户副本，带上已连好上级站点的所属站点（权限检查沿 ParentStation 查找）</summary>
         User Station(User u)
         {
             var o = Copy(u);
-            o.Station = St(u.StationId);
+            o.Station = Graph()[u.StationId];
             return o;
         }
 

@@ -1,8 +1,9 @@
 /*
  * Holds the account, station, bulletin, card-record and client-version types, plus static helpers
  * that act on them. Permission checks accept any IAuthorizeUser. Admin and Agent always pass. A
- * User passes only when Role.IsManager accepts its RoleType and it outranks the target by role
- * number or by station Level, where a smaller number means more authority. The bulletin and
+ * User passes only when Role.IsManager accepts its RoleType, the target's station is its own or
+ * lies below it, and it outranks the target by role number or by station Level, where a smaller
+ * number means more authority. The bulletin and
  * card-record factories fill in fields, then throw when a required value is null.
  * ClientVersion.Compare parses the server's latest and forced-update strings and ranks the
  * caller's version against them, returning a result value for every parse failure instead of
@@ -21,6 +22,7 @@ using PatrolModel.Account;
 using PatrolModel.Setting;
 using PatrolModel.Api;
 using PatrolModel.Group;
+using PatrolModel.Extension;
 
 
 namespace PatrolModel.Extension
@@ -65,10 +67,11 @@ namespace PatrolModel.Extention
     public static class AuthorizeUserExtension
     {
         /// <summary>
-        /// Adding is judged mainly by station: a manager may add at any deeper level, but at its
-        /// own level only someone with a larger RoleType. Example: a SystemManager (9) at Level 2
-        /// may add a Manager (10) at Level 2, a Manager at Level 2 may not add another Manager at
-        /// Level 2, and nobody at Level 3 may add at Level 2.
+        /// Adding is judged mainly by station, and only at the manager's own station or below it:
+        /// a manager may add at any deeper station there, but at its own station only someone with
+        /// a larger RoleType. Example: a SystemManager (9) at Level 2 may add a Manager (10) at its
+        /// own station, a Manager at Level 2 may not add another Manager there, nobody at Level 3
+        /// may add at Level 2, and nobody may add at a station in another branch of the tree.
         /// </summary>
         public static bool CanAdd(this IAuthorizeUser authorized, User userToAdd)
         {
@@ -77,7 +80,9 @@ namespace PatrolModel.Extention
 
             // Any implementation other than User becomes null here and ends at false.
             var manager = authorized as User;
-            if (manager != null && Role.IsManager(manager.RoleType))
+            // Walked up through ParentStation, the target's station must reach the manager's own.
+            if (manager != null && Role.IsManager(manager.RoleType)
+                && userToAdd.Station.GetRelatedStations(true, false).Exists(s => s.StationId == manager.StationId))
             {
                 // Both Station objects must be loaded, since their Level values are read directly.
                 if (manager.Station.Level == userToAdd.Station.Level)
@@ -90,9 +95,10 @@ namespace PatrolModel.Extention
 
 
         /// <summary>
-        /// Editing checks role before station, so a manager may edit anyone with a larger RoleType
-        /// at any level. Example: a Manager (10) at Level 3 may edit a Patroller (11) at Level 1.
-        /// The Station objects are read only when the self and role checks both fail.
+        /// Editing is allowed only at the manager's own station or below it, where role is checked
+        /// before station, so a manager may edit anyone with a larger RoleType at its own station.
+        /// Example: a Manager (10) at Level 3 may edit a Patroller (11) at its own station, but not
+        /// one at Level 1 or in another branch of the tree.
         /// </summary>
         public static bool CanEdit(this IAuthorizeUser authorized, User userToEdit)
         {
@@ -100,7 +106,8 @@ namespace PatrolModel.Extention
                 return true;
 
             var manager = authorized as User;
-            if (manager != null && Role.IsManager(manager.RoleType))
+            if (manager != null && Role.IsManager(manager.RoleType)
+                && userToEdit.Station.GetRelatedStations(true, false).Exists(s => s.StationId == manager.StationId))
             {
                 // Matching on Id lets a manager edit its own account, even though equal role and
                 // equal level would fail both later checks.
@@ -118,7 +125,7 @@ namespace PatrolModel.Extention
 
         /// <summary>
         /// Deletion uses the same role-then-level rules as editing, except that a manager's own
-        /// account is rejected before anything else is checked.
+        /// account is rejected before the role and level rules are checked.
         /// </summary>
         public static bool CanDelete(this IAuthorizeUser authorized, User userToDel)
         {
@@ -126,7 +133,8 @@ namespace PatrolModel.Extention
                 return true;
 
             var manager = authorized as User;
-            if (manager != null && Role.IsManager(manager.RoleType))
+            if (manager != null && Role.IsManager(manager.RoleType)
+                && userToDel.Station.GetRelatedStations(true, false).Exists(s => s.StationId == manager.StationId))
             {
                 // Returning here keeps the role and level rules below from ever seeing the
                 // manager's own account.
