@@ -39,14 +39,16 @@ namespace PatrolModel.Extension
         /// <returns></returns>
         public static string ToCnName(this UserType userType)
         {
-            // Only Admin, Agent and Manager get their own names; SystemManager, Patroller and any
-            // other value fall to the default patroller name.
+            // Admin, Agent, SystemManager and Manager get their own names; Patroller and any other
+            // value fall to the default patroller name.
             switch (userType)
             {
                 case UserType.Admin:
                     return "超级管理员";
                 case UserType.Agent:
                     return "代理商";
+                case UserType.SystemManager:
+                    return "系统管理员";
                 case UserType.Manager:
                     return "管理员";
                 default:
@@ -936,8 +938,9 @@ namespace PatrolModel.Account
 
         /// <summary>
         /// Parses the decimal text of RoleType as a UserType, so 9, 10 and 11 map to SystemManager,
-        /// Manager and Patroller through their shared numeric values.
+        /// Manager and Patroller through their shared numeric values; a number no UserType has
+        /// gives Patroller.
         /// </summary>
-        public UserType UserType => Enum.TryParse(RoleType.ToString(), out UserType res) ? res : UserType.Patroller;
+        public UserType UserType => Enum.TryParse(RoleType.ToString(), out UserType res) && Enum.IsDefined(typeof(UserType), res) ? res : UserType.Patroller;
     }
 }

@@ -6,6 +6,11 @@ namespace PatrolModel.Verify
     {
         public override bool VerifyPara(ScheduleMonthly data, out string error)
         {
+            if (data == null)
+            {
+                error = "参数不能为空";
+                return false;
+            }
             if (data.PlanId <= 0)
             {
                 error = "参数错误: 上传的排班计划中有无效的计划ID";
