@@ -5,7 +5,11 @@ using PatrolWebApi;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Diagnostics;
 using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
 using Xunit;
 
 namespace PatrolTests
@@ -170,6 +174,36 @@ namespace PatrolTests
             Assert.False(flow.Check(-1));
             Assert.Equal(TResult.TIMEOUT, flow.Result);
             Assert.Equal("通信超时", flow.ResultText);
+        }
+
+        [DllImport("libc")]
+        static extern int readlink(string path, byte[] buf, int size);
+
+        static string Link(string path)
+        {
+            var buf = new byte[256];
+            int n = readlink(path, buf, buf.Length);
+            return n > 0 ? Encoding.UTF8.GetString(buf, 0, n) : null;
+        }
+
+        [DeviceFact]
+        public void SilentPortIsClosedAfterProbe()
+        {
+            // A second serial port whose device does not answer the probe: the reader is found, the other port let go.
+            var other = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=/dev/ttyUSB1 pty,raw,echo=0") { UseShellExecute = false });
+            try
+            {
+                Assert.True(SpinWait.SpinUntil(() => Link("/dev/ttyUSB1") != null, 5000));
+                Assert.True(Run(new GetDeviceID()).Check(5));
+                var pty = Link("/dev/ttyUSB1");
+                Assert.DoesNotContain(pty, Directory.GetFiles("/proc/self/fd").Select(Link));
+            }
+            finally
+            {
+                other.Kill();
+                other.WaitForExit();
+                File.Delete("/dev/ttyUSB1");
+            }
         }
     }
 }

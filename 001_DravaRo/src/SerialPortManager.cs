@@ -146,6 +146,7 @@ namespace DravaRo
             }
             foreach (var i in ss)
             {
+                SerialPort port = null;
                 try
                 {
                     SerialPortDebug.w(LOG, "正在尝试连接到端口: " + i);
@@ -153,7 +154,7 @@ namespace DravaRo
                     {
                         throw new Exception("串口初始化失败:请先设置波特率");
                     }
-                    SerialPort port = new SerialPort(i, BautRate, Parity.None, 8, StopBits.One);
+                    port = new SerialPort(i, BautRate, Parity.None, 8, StopBits.One);
                     port.Open();
                     for (int j = 1; j <= 5; j++) {
                         Boolean leave = false;
@@ -200,6 +201,21 @@ namespace DravaRo
                 {
                     SerialPortDebug.w(e.ToString());
                     result = TResult.NO_DEVICE_OR_OCCUPY;
+                }
+                finally
+                {
+                    //未应答或出错的端口不保留, 关闭以释放
+                    if (port != null && !Devices.Contains(port))
+                    {
+                        try
+                        {
+                            port.Close();
+                        }
+                        catch (Exception e)
+                        {
+                            SerialPortDebug.w(e.ToString());
+                        }
+                    }
                 }
             }
             if (Devices.Count == 0)
