@@ -382,6 +382,14 @@ namespace DravaRo
             {
                 SerialPortDebug.w(LOG, "串口发送数据时出现异常!!! ");
                 Devices.Remove(serialPort);
+                try
+                {
+                    serialPort.Close();
+                }
+                catch (Exception e)
+                {
+                    SerialPortDebug.w(e.ToString());
+                }
                 writeFlow.Result = TResult.PORT_INIT_ERROR;
                 return;
             }
