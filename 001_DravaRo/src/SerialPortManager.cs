@@ -183,7 +183,7 @@ namespace DravaRo
                             continue;
                         }
                         Byte[] bs = new Byte[port.BytesToRead];
-                        port.Read(bs, 0, port.BytesToRead);
+                        port.Read(bs, 0, bs.Length);
                         if (bs.Length >= 1 && bs[0] == 0xAA)
                         {
                             Devices.Add(port);
@@ -238,7 +238,7 @@ namespace DravaRo
                 {
                     foreach (var hardInfo in searcher.Get())
                     {
-                        if (hardInfo.Properties[propKey].Value.ToString().Contains(CP210X_NAME))
+                        if (Convert.ToString(hardInfo.Properties[propKey].Value).Contains(CP210X_NAME))
                         {
                             strs.Add(hardInfo.Properties[propKey].Value.ToString());
                         }
@@ -405,6 +405,10 @@ namespace DravaRo
                     var n = serialPort.BytesToRead;
                     if (n > 0)
                     {
+                        if (alreadyRead + n > bytes.Length)
+                        {
+                            Array.Resize(ref bytes, alreadyRead + n);
+                        }
                         serialPort.Read(bytes, alreadyRead, n);
                         alreadyRead += n;
                         var source = new Byte[alreadyRead];
