@@ -55,6 +55,17 @@ namespace PatrolTests
 
         static string Id => State("id")[0].Substring(3);
 
+        [DllImport("libc")]
+        static extern int readlink(string path, byte[] buf, int size);
+
+        /// <summary>The target of a symbolic link (a /dev name, or an open descriptor in /proc/self/fd), null if none.</summary>
+        static string Link(string path)
+        {
+            var buf = new byte[256];
+            int n = readlink(path, buf, buf.Length);
+            return n > 0 ? Encoding.UTF8.GetString(buf, 0, n) : null;
+        }
+
         [DeviceFact]
         public void ReadDeviceId()
         {
@@ -174,16 +185,6 @@ namespace PatrolTests
             Assert.False(flow.Check(-1));
             Assert.Equal(TResult.TIMEOUT, flow.Result);
             Assert.Equal("通信超时", flow.ResultText);
-        }
-
-        [DllImport("libc")]
-        static extern int readlink(string path, byte[] buf, int size);
-
-        static string Link(string path)
-        {
-            var buf = new byte[256];
-            int n = readlink(path, buf, buf.Length);
-            return n > 0 ? Encoding.UTF8.GetString(buf, 0, n) : null;
         }
 
         [DeviceFact]
