@@ -146,6 +146,7 @@ namespace DravaRo
             }
             foreach (var i in ss)
             {
+                SerialPort port = null;
                 try
                 {
                     SerialPortDebug.w(LOG, "正在尝试连接到端口: " + i);
@@ -153,7 +154,7 @@ namespace DravaRo
                     {
                         throw new Exception("串口初始化失败:请先设置波特率");
                     }
-                    SerialPort port = new SerialPort(i, BautRate, Parity.None, 8, StopBits.One);
+                    port = new SerialPort(i, BautRate, Parity.None, 8, StopBits.One);
                     port.Open();
                     for (int j = 1; j <= 5; j++) {
                         Boolean leave = false;
@@ -182,7 +183,7 @@ namespace DravaRo
                             continue;
                         }
                         Byte[] bs = new Byte[port.BytesToRead];
-                        port.Read(bs, 0, port.BytesToRead);
+                        port.Read(bs, 0, bs.Length);
                         if (bs.Length >= 1 && bs[0] == 0xAA)
                         {
                             Devices.Add(port);
@@ -200,6 +201,21 @@ namespace DravaRo
                 {
                     SerialPortDebug.w(e.ToString());
                     result = TResult.NO_DEVICE_OR_OCCUPY;
+                }
+                finally
+                {
+                    //未应答或出错的端口不保留, 关闭以释放
+                    if (port != null && !Devices.Contains(port))
+                    {
+                        try
+                        {
+                            port.Close();
+                        }
+                        catch (Exception e)
+                        {
+                            SerialPortDebug.w(e.ToString());
+                        }
+                    }
                 }
             }
             if (Devices.Count == 0)
@@ -222,7 +238,7 @@ namespace DravaRo
                 {
                     foreach (var hardInfo in searcher.Get())
                     {
-                        if (hardInfo.Properties[propKey].Value.ToString().Contains(CP210X_NAME))
+                        if (Convert.ToString(hardInfo.Properties[propKey].Value).Contains(CP210X_NAME))
                         {
                             strs.Add(hardInfo.Properties[propKey].Value.ToString());
                         }
@@ -366,6 +382,14 @@ namespace DravaRo
             {
                 SerialPortDebug.w(LOG, "串口发送数据时出现异常!!! ");
                 Devices.Remove(serialPort);
+                try
+                {
+                    serialPort.Close();
+                }
+                catch (Exception e)
+                {
+                    SerialPortDebug.w(e.ToString());
+                }
                 writeFlow.Result = TResult.PORT_INIT_ERROR;
                 return;
             }
@@ -381,6 +405,10 @@ namespace DravaRo
                     var n = serialPort.BytesToRead;
                     if (n > 0)
                     {
+                        if (alreadyRead + n > bytes.Length)
+                        {
+                            Array.Resize(ref bytes, alreadyRead + n);
+                        }
                         serialPort.Read(bytes, alreadyRead, n);
                         alreadyRead += n;
                         var source = new Byte[alreadyRead];
