@@ -164,7 +164,7 @@ namespace PatrolClient.ViewModel
 
         private void OnAddItemCheck()
         {
-            selectAll = Routes.All(item => item.Selected);
+            selectAll = Routes.Where(item => item.Enable).All(item => item.Selected);
             OnPropertyChanged(nameof(SelectAll));
             CConfirm.RaiseCanExecuteChanged();
         }
