@@ -213,6 +213,7 @@ namespace PatrolClient.ViewModel
                                                 picWidth = picHeigit * bmp.Width / bmp.Height;
                                             }
                                         }
+                                        bmp.Dispose();
                                         if (picWidth > ws.Cells.GetColumnWidthPixel(cell.Column))
                                             ws.Cells.SetColumnWidthPixel(cell.Column, picWidth);
                                         if (picHeigit > ws.Cells.GetRowHeightPixel(cell.Row))
