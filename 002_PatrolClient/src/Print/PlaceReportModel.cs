@@ -20,6 +20,7 @@ namespace PatrolClient.Print
             PlaceOrder = place.Index;
             PlaceName = place.Name;
             PlaceCard = place.Card;
+            StationName = place.Station?.Name;
         }
     }
 }
