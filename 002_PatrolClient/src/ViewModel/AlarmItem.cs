@@ -61,7 +61,7 @@ namespace PatrolClient.ViewModel
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return AlarmTime.GetHashCode() ^ IsSelect.GetHashCode();
         }
     }
 }
