@@ -128,6 +128,8 @@ namespace PatrolClient.ViewModel
             ScriptingHelper.UpdateLocationAction = (placeId, lng, lat) =>
             {
                 var place = Places.Where(p => p.Id == placeId).FirstOrDefault();
+                var oldLng = place.Longitude;
+                var oldLat = place.Latitude;
 
                 place.Longitude = lng;
                 place.Latitude = lat;
@@ -136,6 +138,8 @@ namespace PatrolClient.ViewModel
                     return true;
                 }
 
+                place.Longitude = oldLng;
+                place.Latitude = oldLat;
                 return false;
             };
 
