@@ -30,6 +30,7 @@ namespace PatrolClient.View.Custom
         if (!File.Exists(filePath))
         {
           MessageBox.Show("无法找到图片,可能已被删除");
+          imageWindow.Close();
           return;
         }
         imageWindow.SetImageFilePath(filePath);
