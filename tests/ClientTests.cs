@@ -105,6 +105,14 @@ namespace PatrolTests
         }
 
         [Fact]
+        public void ReflectionUtil_FollowsEveryPartOfADottedPath()
+        {
+            var record = new { Plan = new { Route = new { Name = "东区线路" } } };
+            Assert.Equal("东区线路", ReflectionUtil.GetProperty(record, "Plan.Route.Name"));
+            Assert.Null(ReflectionUtil.GetProperty(new { Plan = (object)null }, "Plan.Route.Name"));
+        }
+
+        [Fact]
         public void LanguageStrings_HaveATextForEveryScreenKeyAndDeviceResult_WithArguments()
         {
             var missing = Enum.GetValues(typeof(LanKey)).Cast<LanKey>().Where(k => k < LanKey.LOGIN_USERNAME && LanLoader.Load(k) == k.ToString())

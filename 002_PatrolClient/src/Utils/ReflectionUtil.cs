@@ -19,14 +19,14 @@ namespace PatrolClient.Utils
             {
                 return null;
             }
-            string[] parts = propName.Split(new char[] { '.' });
+            string[] parts = propName.Split(new char[] { '.' }, 2);
             if(parts.Length == 1)
             {
                 return obj.GetType().GetProperty(propName).GetValue(obj, null);
             }
             else
             {
-                // For "Owner.Name" this reads Owner from obj, then reads Name from that result.
+                // For "Owner.Name" this reads Owner from obj, then reads Name (or the rest of a longer path) from that result.
                 return ReflectionUtil.GetProperty(ReflectionUtil.GetProperty(obj, parts[0]), parts[1]);
             }
         }
