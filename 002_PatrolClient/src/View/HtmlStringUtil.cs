@@ -29,21 +29,21 @@ namespace PatrolClient.View
 "        });" +
 "        var markers = [];" +
 "        var circles = [];" +
-"        //在经纬度x,y处新增一个带有label(卡名称)的marker" +
-"        //并画一个指定半径的Circle" +
+"        //在经纬度x,y处新增一个带有label(卡名称)的marker\n" +
+"        //并画一个指定半径的Circle\n" +
 "        function addPoint(label, x, y, radius) {" +
-"            //add marker" +
+"            //add marker\n" +
 "            var marker = new AMap.Marker({" +
 "                extData: label," +
 "                position: [x, y]," +
 "            });" +
-"            marker.setLabel({//label默认蓝框白底左上角显示，样式className为：amap-marker-label" +
-"                offset: new AMap.Pixel(20, 10),//修改label相对于maker的位置" +
+"            marker.setLabel({//label默认蓝框白底左上角显示，样式className为：amap-marker-label\n" +
+"                offset: new AMap.Pixel(20, 10),//修改label相对于maker的位置\n" +
 "                content: label" +
 "            });" +
 "            map.add(marker);" +
 "            markers.push(marker);" +
-"            //add circle" +
+"            //add circle\n" +
 "            if (radius > 0) {" +
 "                var circle = new AMap.Circle({" +
 "                    extData: label," +
@@ -72,13 +72,13 @@ namespace PatrolClient.View
 "        function setSelectedPoint(label, radius) {" +
 "            curLabel = label;" +
 "            curRadius = radius;" +
-"            //设置选中点时,初始化右键菜单" +
+"            //设置选中点时,初始化右键菜单\n" +
 "            contextMenu = new AMap.ContextMenu();" +
 "            contextMenu.addItem(\"设置\" + curLabel + \"到该位置\", function (e) {" +
-"                //is exists?" +
+"                //is exists?\n" +
 "                var pointExists = false;" +
 "                for (var mk in markers) {" +
-"                    if (mk.getExtData() == curLabel) {" +
+"                    if (markers[mk].getExtData() == curLabel) {" +
 "                        pointExists = true;" +
 "                        break;" +
 "                    }" +
@@ -86,16 +86,16 @@ namespace PatrolClient.View
 "                if (!pointExists) {" +
 "                    addPoint(label, contextMenuPositon.Longitude, contextMenuPositon.Latitude, radius);" +
 "                } else {" +
-"                    //move marker and circle" +
+"                    //move marker and circle\n" +
 "                    for (var i = 0; i < markers.length; i++) {" +
 "                        if (markers[i].getExtData() == curLabel) {" +
-"                            markers[i].setCenter(contextMenuPositon);" +
+"                            markers[i].setPosition(contextMenuPositon);" +
 "                            break;" +
 "                        }" +
 "                    }" +
 "                    for (var i = 0; i < circles.length; i++) {" +
 "                        if (circles[i].getExtData() == curLabel) {" +
-"                            circles[i].setMap(contextMenuPositon);" +
+"                            circles[i].setCenter(contextMenuPositon);" +
 "                            break;" +
 "                        }" +
 "                    }" +
@@ -107,13 +107,13 @@ namespace PatrolClient.View
 " {" +
 "            map.setZoomAndCenter(14, [x, y]);" +
 "        }" +
-"        // 自动适配到合适视野范围" +
+"        // 自动适配到合适视野范围\n" +
 "        function setFitView() {" +
 "            map.setFitView();" +
 "        }" +
 
 "        map.on('complete', function () {" +
-"            // 地图图块加载完成后触发" +
+"            // 地图图块加载完成后触发\n" +
 "            window.external.OnMapComplete();" +
 "        });" +
 "    </script>" +
