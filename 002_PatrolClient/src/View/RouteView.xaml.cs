@@ -29,7 +29,7 @@ namespace PatrolClient.View
                 this.DataContext = this.ViewModel = new MapRouteViewModel(); 
                 return;
             }
-            else if(MainWindowViewModel.UserStation?.StationInfo.RFID == true)
+            else if(MainWindowViewModel.UserStation?.StationInfo?.RFID == true)
             {
                 this.DataContext = this.ViewModel = new RfidRouteViewModel();
                 return;
