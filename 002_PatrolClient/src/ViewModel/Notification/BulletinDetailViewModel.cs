@@ -44,7 +44,7 @@ namespace PatrolClient.ViewModel.Notification
             set
             {
                 this.SetProperty(ref this._SelectedTemplate, value);
-                this.FormInfos = value.FormInfos.ToList();
+                this.FormInfos = value?.FormInfos.ToList();
             }
         }
 
@@ -126,7 +126,7 @@ namespace PatrolClient.ViewModel.Notification
             if (bulletinResult.IsSuccessful)
             {
                 this.Templates = bulletinResult.Content.ToList();
-                this.SelectedTemplate = this.Templates[0];
+                this.SelectedTemplate = this.Templates.FirstOrDefault();
             }
             else
             {
