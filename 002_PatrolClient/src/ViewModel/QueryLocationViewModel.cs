@@ -127,7 +127,7 @@ namespace PatrolClient.ViewModel
 
             ClearMapLocations();
 
-            var usersTask = TaskEx.Run(() => new UserInvoker().QueryPatrollers(MainWindowViewModel.UserStation.StationId, false));
+            var usersTask = TaskEx.Run(() => new UserInvoker().QueryPatrollers(SelectedStation.StationId, false));
 
             var usersResponnse = await usersTask;
             if (usersResponnse.IsSuccessful)
