@@ -25,7 +25,7 @@ namespace PatrolClient.ViewModel
             get { return _SelectedStation; }
             set {
                 SetProperty(ref _SelectedStation, value);
-                Data.StationId = SelectedStation.StationId;
+                Data.StationId = value?.StationId ?? Data.StationId;
             }
         }
 
