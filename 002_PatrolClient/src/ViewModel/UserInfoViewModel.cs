@@ -162,7 +162,7 @@ namespace PatrolClient.ViewModel
             {
                 this.RoleSelectable = !(User.Id == MainWindowViewModel.User.Id);
                 Roles = new List<Role> { new Role(Role.SystemManager), new Role(Role.Manager) };
-                if (User.Station.IsFinalStation)
+                if (User.Station.IsFinalStation || User.RoleType == Role.Patroller)
                 {
                     Roles.Add(new Role(Role.Patroller));
                 }
