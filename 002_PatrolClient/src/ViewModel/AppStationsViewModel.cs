@@ -107,6 +107,11 @@ namespace PatrolClient.ViewModel
         protected override void AfterLoadDatas(int responseStatus)
         {
             base.AfterLoadDatas(responseStatus);
+            // A failed load (the base class shows its error) or an empty one keeps the user's station as it was.
+            if (!(Datas?.Count > 0))
+            {
+                return;
+            }
             // Datas[0] is treated as the user's own station. Assigning it also fires the setter,
             // which refreshes the commands and notifies the listener.
             SelectedStation = MainWindowViewModel.UserStation = Datas?[0];
