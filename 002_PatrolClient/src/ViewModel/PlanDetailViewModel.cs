@@ -58,13 +58,13 @@ namespace PatrolClient.ViewModel
                 SetProperty(ref _SelectedStation, value);
                 Plan.StationId = value?.StationId ?? 0;
 
-                foreach (var routeVm in Routes) { routeVm.IsShow = (value.StationId == routeVm.Data.StationId); }
+                foreach (var routeVm in Routes) { routeVm.IsShow = (value?.StationId == routeVm.Data.StationId); }
                 if (SelectedRoute?.IsShow != true)
                 {
                     SelectedRoute = Routes.FirstOrDefault(r => r.IsShow);
                 }
 
-                var relatedStationIds = value.GetRelatedStations(true, true, true).Select(s => s.StationId);
+                var relatedStationIds = value?.GetRelatedStations(true, true, true).Select(s => s.StationId) ?? Enumerable.Empty<long>();
                 foreach (var user in Patrollers.Where(e => e.Data.Id != 0))
                 {
                     user.IsShow = relatedStationIds.Contains(user.Data.StationId);
@@ -197,7 +197,7 @@ namespace PatrolClient.ViewModel
         public TimeSpan DailyBeginTime
         {
             get { return _DailyBeginTime; }
-            set { SetProperty(ref _DailyBeginTime, value); OnPropertyChanged("ShowNextDay"); if (VerifyTimeInfo()) { Plan.PatrolStart = value; } 
+            set { SetProperty(ref _DailyBeginTime, value); OnPropertyChanged("ShowNextDay"); Plan.PatrolStart = value; 
                 OnPropertyChanged("PatrolCount");}
         }
 
@@ -205,7 +205,7 @@ namespace PatrolClient.ViewModel
         public TimeSpan DailyEndTime
         {
             get { return _DailyEndTime; }
-            set { SetProperty(ref _DailyEndTime, value); OnPropertyChanged("ShowNextDay"); if (VerifyTimeInfo()) { Plan.PatrolStop = value; }
+            set { SetProperty(ref _DailyEndTime, value); OnPropertyChanged("ShowNextDay"); Plan.PatrolStop = value;
                 OnPropertyChanged("PatrolCount");}
         }
 
@@ -221,14 +221,14 @@ namespace PatrolClient.ViewModel
         public int PatrolPeriodMinute
         {
             get { return _PatrolPeriodMinute; }
-            set { SetProperty(ref _PatrolPeriodMinute, value); if (VerifyTimeInfo()) { Plan.PatrolPeriod = TimeSpan.FromMinutes(value); } OnPropertyChanged("PatrolCount"); }
+            set { SetProperty(ref _PatrolPeriodMinute, value); Plan.PatrolPeriod = TimeSpan.FromMinutes(value); OnPropertyChanged("PatrolCount"); }
         }
 
         int _RestPeriodMinute;
         public int RestPeriodMinute
         {
             get { return _RestPeriodMinute; }
-            set { SetProperty(ref _RestPeriodMinute, value); if (VerifyTimeInfo()) { Plan.RestPeriod = TimeSpan.FromMinutes(value); } OnPropertyChanged("PatrolCount"); }
+            set { SetProperty(ref _RestPeriodMinute, value); Plan.RestPeriod = TimeSpan.FromMinutes(value); OnPropertyChanged("PatrolCount"); }
         }
 
 
@@ -243,7 +243,7 @@ namespace PatrolClient.ViewModel
                     var dutyTimes = Plan.GetDutyTimes(null);
                     foreach (var d in dutyTimes)
                     {
-                        var isNextDay = d.Item2.Day > DateTime.Now.Day;
+                        var isNextDay = d.Item2.Date > DateTime.Now.Date;
                         DutyTimes.Add(d.Item1.ToString("HH:mm") + " - "
                                 + d.Item2.ToString("HH:mm") + (isNextDay ? "  (次日)" : ""));
                     }
@@ -323,7 +323,7 @@ namespace PatrolClient.ViewModel
                 Stations = stationResponse.Content.ToList();
             }
             else
-            { LoadServerFailed(stationResponse.Message); }
+            { LoadServerFailed(stationResponse.Message); return; }
 
             var userInvoker = new UserInvoker();
             var patrollersResponse = await Task.Factory.StartNew(() => userInvoker.QueryPatrollers(currentStationId, false));
@@ -337,7 +337,7 @@ namespace PatrolClient.ViewModel
             {
                 Patrollers = new List<ItemViewModel<User>> { new ItemViewModel<User>(User.UndefineEmployee) };
             }
-            else { LoadServerFailed(patrollersResponse.Message); }
+            else { LoadServerFailed(patrollersResponse.Message); return; }
 
             var routerInvoker = new RouteInvoker();
             var routerResponse = await Task.Factory.StartNew(() => routerInvoker.Query(currentStationId, true, true));
@@ -352,7 +352,7 @@ namespace PatrolClient.ViewModel
                 else { AppContentViewModel.Instance.ShowContent(ContentEnum.SetPlan); }
                 return;
             }
-            else { LoadServerFailed(routerResponse.Message); }
+            else { LoadServerFailed(routerResponse.Message); return; }
 
             SelectedPatroller = Patrollers.Find(u => u.Data.Id == Plan.EmployeeId.GetValueOrDefault());
             SelectedRoute = Routes.FirstOrDefault(l => l.Data.Id == Plan.RouteId) ?? Routes[0];
