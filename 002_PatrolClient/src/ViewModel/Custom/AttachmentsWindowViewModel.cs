@@ -152,15 +152,19 @@ namespace PatrolClient.ViewModel.Custom
             private bool _ShowStateIcon;
 
             /// <summary>
-            /// Marks the item as loading, then blocks on the download's Result before setting
-            /// loaded or failed.
+            /// Marks the item as loading, then awaits the download before setting loaded (with
+            /// LocalFilePath, as LoadContent does) or failed.
             /// </summary>
-            public void Retry()
+            public async void Retry()
             {
                 PatrolWebApi.AttachmentInvoker invoker = new PatrolWebApi.AttachmentInvoker();
                 State = STATE_LOADING;
                 Task<bool> result = invoker.DownloadAttachment(Attachment.Content, ExternalMethodUtil.GetLocalFilePath(Attachment));
-                State = result.Result ? STATE_LOADED : STATE__FAILED;
+                if (await result)
+                {
+                    LocalFilePath = ExternalMethodUtil.GetLocalFilePath(Attachment);
+                }
+                State = await result ? STATE_LOADED : STATE__FAILED;
             }
 
             /// <summary>
