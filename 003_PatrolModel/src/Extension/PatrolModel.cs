@@ -69,6 +69,12 @@ namespace PatrolModel.Extention
     public static class AuthorizeUserExtension
     {
         /// <summary>
+        /// Walked up through ParentStation, the user's station reaches the manager's own.
+        /// </summary>
+        static bool IsAtOrBelow(User user, User manager) =>
+            user.Station.GetRelatedStations(true, false).Exists(s => s.StationId == manager.StationId);
+
+        /// <summary>
         /// Adding is judged mainly by station, and only at the manager's own station or below it:
         /// a manager may add at any deeper station there, but at its own station only someone with
         /// a larger RoleType. Example: a SystemManager (9) at Level 2 may add a Manager (10) at its
@@ -82,9 +88,7 @@ namespace PatrolModel.Extention
 
             // Any implementation other than User becomes null here and ends at false.
             var manager = authorized as User;
-            // Walked up through ParentStation, the target's station must reach the manager's own.
-            if (manager != null && Role.IsManager(manager.RoleType)
-                && userToAdd.Station.GetRelatedStations(true, false).Exists(s => s.StationId == manager.StationId))
+            if (manager != null && Role.IsManager(manager.RoleType) && IsAtOrBelow(userToAdd, manager))
             {
                 // Both Station objects must be loaded, since their Level values are read directly.
                 if (manager.Station.Level == userToAdd.Station.Level)
@@ -108,8 +112,7 @@ namespace PatrolModel.Extention
                 return true;
 
             var manager = authorized as User;
-            if (manager != null && Role.IsManager(manager.RoleType)
-                && userToEdit.Station.GetRelatedStations(true, false).Exists(s => s.StationId == manager.StationId))
+            if (manager != null && Role.IsManager(manager.RoleType) && IsAtOrBelow(userToEdit, manager))
             {
                 // Matching on Id lets a manager edit its own account, even though equal role and
                 // equal level would fail both later checks.
@@ -135,8 +138,7 @@ namespace PatrolModel.Extention
                 return true;
 
             var manager = authorized as User;
-            if (manager != null && Role.IsManager(manager.RoleType)
-                && userToDel.Station.GetRelatedStations(true, false).Exists(s => s.StationId == manager.StationId))
+            if (manager != null && Role.IsManager(manager.RoleType) && IsAtOrBelow(userToDel, manager))
             {
                 // Returning here keeps the role and level rules below from ever seeing the
                 // manager's own account.
