@@ -160,11 +160,12 @@ namespace PatrolClient.ViewModel.Custom
                 PatrolWebApi.AttachmentInvoker invoker = new PatrolWebApi.AttachmentInvoker();
                 State = STATE_LOADING;
                 Task<bool> result = invoker.DownloadAttachment(Attachment.Content, ExternalMethodUtil.GetLocalFilePath(Attachment));
-                if (await result)
+                bool loaded = await result;
+                if (loaded)
                 {
                     LocalFilePath = ExternalMethodUtil.GetLocalFilePath(Attachment);
                 }
-                State = await result ? STATE_LOADED : STATE__FAILED;
+                State = loaded ? STATE_LOADED : STATE__FAILED;
             }
 
             /// <summary>
