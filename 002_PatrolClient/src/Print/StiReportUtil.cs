@@ -3,7 +3,6 @@
  * resource folder next to the executable, and the list is turned into a one-table DataSet built by
  * reflection. The report then opens in the WPF viewer or the WPF designer.
  */
-using PatrolModel.Static;
 using Stimulsoft.Report;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@
  * Holds a nullable begin and end date for a query, reports each change through a callback, checks
  * the range and formats it for display.
  */
-using PatrolModel.Utils;
 using System;
 
 namespace PatrolClient.Utils

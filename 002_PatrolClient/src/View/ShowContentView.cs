@@ -4,7 +4,6 @@ using MahApps.Metro.Controls.Dialogs;
 using System.Windows;
 using System.Windows.Controls;
 
-using ViewContainer;
 
 namespace PatrolClient.View
 {

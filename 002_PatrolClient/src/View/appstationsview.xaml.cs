@@ -2,9 +2,6 @@
  * Code-behind for the station tree, bound to the single shared AppStationsViewModel instance.
  */
 using PatrolClient.ViewModel;
-using PatrolModel.Patrols;
-using PatrolModel.Plans;
-using PatrolModel.Traces;
 using Telerik.Windows.Controls;
 
 namespace PatrolClient.View

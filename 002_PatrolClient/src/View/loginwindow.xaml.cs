@@ -5,7 +5,6 @@
  */
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
-using PatrolClient.Properties;
 using PatrolClient.ViewModel;
 using System;
 using System.Windows;

@@ -4,9 +4,7 @@
  * the overlay.
  */
 using MahApps.Metro.Controls;
-using PatrolClient.Tools.Dialog;
 using PatrolClient.ViewModel;
-using PatrolWebApi.Common;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using System.Windows;
 

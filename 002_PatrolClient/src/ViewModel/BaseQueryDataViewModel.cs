@@ -1,4 +1,3 @@
-using PatrolClient.Resources;
 using PatrolClient.Utils;
 using PatrolModel.App;
 using PatrolModel.Extension;

@@ -5,7 +5,6 @@ using PatrolClient.Utils;
 using PatrolClient.View;
 using PatrolModel.Account;
 using PatrolModel.Extension;
-using PatrolModel.Print;
 using PatrolModel.Setting;
 using PatrolWebApi;
 using System;

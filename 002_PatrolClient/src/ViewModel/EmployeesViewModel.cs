@@ -10,7 +10,6 @@ using DravaRo;
 using Microsoft.Practices.Prism.Commands;
 using MahApps.Metro.Controls.Dialogs;
 using PatrolClient.Utils;
-using PatrolClientCommonLib.ViewModel;
 using PatrolModel;
 using PatrolModel.Account;
 using PatrolModel.Extention;

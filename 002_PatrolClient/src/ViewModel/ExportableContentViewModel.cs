@@ -1,4 +1,3 @@
-using PatrolClient.Resources;
 using PatrolClient.Utils;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Win32;
@@ -6,6 +5,7 @@ using System;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
+using System.Threading.Tasks;
 using Telerik.Windows.Controls;
 
 namespace PatrolClient.ViewModel
@@ -59,7 +59,7 @@ namespace PatrolClient.ViewModel
                             progressController.SetProgress(0);
                             progressController.SetTitle("导出成功");
                             progressController.SetMessage("");
-                            await TaskEx.Delay(1000);
+                            await Task.Delay(1000);
                             await progressController.CloseAsync();
 
                             LatestExportExcelFileName = dialog.FileName;

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Controls;
+using System.Threading.Tasks;
 
 namespace PatrolClient.ViewModel
 {
@@ -127,7 +128,7 @@ namespace PatrolClient.ViewModel
 
             ClearMapLocations();
 
-            var usersTask = TaskEx.Run(() => new UserInvoker().QueryPatrollers(SelectedStation.StationId, false));
+            var usersTask = Task.Run(() => new UserInvoker().QueryPatrollers(SelectedStation.StationId, false));
 
             var usersResponnse = await usersTask;
             if (usersResponnse.IsSuccessful)
@@ -249,7 +250,7 @@ namespace PatrolClient.ViewModel
                 }
             };
 
-            var responnse = await TaskEx.Run(() => new StationInvoker().QueryRelatedStations(MainWindowViewModel.UserStation.StationId, false, true, true));
+            var responnse = await Task.Run(() => new StationInvoker().QueryRelatedStations(MainWindowViewModel.UserStation.StationId, false, true, true));
 
             if (responnse.IsSuccessful)
             {

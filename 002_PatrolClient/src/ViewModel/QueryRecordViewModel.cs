@@ -11,7 +11,6 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Win32;
 using PatrolClient.Print;
 using PatrolClient.Settings;
-using PatrolClient.SharedViewModel;
 using PatrolClient.Utils;
 using PatrolClient.View;
 using PatrolClient.View.Custom;
@@ -23,6 +22,7 @@ using MahApps.Metro.Controls.Dialogs;
 using Aspose.Cells;
 using Telerik.Windows.Controls.GridView;
 using System.Drawing.Imaging;
+using System.Threading.Tasks;
 
 namespace PatrolClient.ViewModel
 {
@@ -234,11 +234,11 @@ namespace PatrolClient.ViewModel
                         wb.Save(dialog.FileName, SaveFormat.Xlsx);
                         wb.Dispose();
                     };
-                    await TaskEx.Run(action);
+                    await Task.Run(action);
 
                     progressController.SetTitle("导出成功!");
                     progressController.SetMessage("正在打开所在文件夹...");
-                    await TaskEx.Delay(1000);
+                    await Task.Delay(1000);
 
                     await progressController.CloseAsync();
                     Process.Start("Explorer", "/select," + dialog.FileName);

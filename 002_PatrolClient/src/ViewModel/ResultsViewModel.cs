@@ -9,12 +9,10 @@
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Mvvm;
 using PatrolClient.Print;
-using PatrolClient.Print.Model;
 using PatrolClient.Settings;
 using PatrolClient.Utils;
 using PatrolClient.View.Custom;
 using PatrolModel.Account;
-using PatrolModel.Data;
 using PatrolModel.Extension;
 using PatrolModel.Records;
 using PatrolWebApi;

@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using PatrolClient.Utils;
 using PatrolModel.Account;
 using PatrolModel.Extension;
-using PatrolModel.Print;
 using PatrolModel.Setting;
 using PatrolWebApi;
 using System;

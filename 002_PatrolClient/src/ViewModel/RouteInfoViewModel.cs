@@ -3,7 +3,6 @@ using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using PatrolClient.Print;
 using PatrolClient.Utils;
 using PatrolModel.Account;
-using PatrolModel.Devices;
 using PatrolModel.Setting;
 using PatrolModel.Verify;
 using PatrolWebApi;

@@ -1,7 +1,6 @@
 using DravaRo;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Mvvm;
-using Microsoft.Runtime.CompilerServices;
 using PatrolClient.Utils;
 using PatrolModel.Setting;
 using System;

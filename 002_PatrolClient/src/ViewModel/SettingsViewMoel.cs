@@ -2,6 +2,7 @@ using Microsoft.Practices.Prism.Commands;
 using PatrolClient.Settings;
 using PatrolModel.Group;
 using PatrolWebApi;
+using System.Threading.Tasks;
 
 namespace PatrolClient.ViewModel
 {
@@ -74,7 +75,7 @@ namespace PatrolClient.ViewModel
             {
                 var stationInfo = MainWindowViewModel.UserStation.StationInfo.Clone() as StationInfo;
                 stationInfo.PatrolRecordSaveIntervals = RepeatRecordIntervals;
-                var restStationInfoResponse = await TaskEx.Run(() => StationInfoInvoker.PutData(stationInfo));
+                var restStationInfoResponse = await Task.Run(() => StationInfoInvoker.PutData(stationInfo));
                 if (restStationInfoResponse.IsSuccessful)
                 {
                     MainWindowViewModel.UserStation.StationInfo = restStationInfoResponse.Content;

@@ -1,7 +1,6 @@
 using DravaRo;
 using log4net;
 using Microsoft.Practices.Prism.Commands;
-using PatrolClient.Page;
 using PatrolClient.Utils;
 using PatrolModel;
 using PatrolModel.Account;

@@ -8,6 +8,7 @@ using PatrolWebApi.Invokers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 
 namespace PatrolClient.ViewModel.Notification
 {
@@ -109,7 +110,7 @@ namespace PatrolClient.ViewModel.Notification
         public async void LoadServerDatas()
         {
             long currentStationId = MainWindowViewModel.UserStation.StationId;
-            var result = await TaskEx.Run(() => { return new StationInvoker().QueryRelatedStations(currentStationId, true, true, true); });
+            var result = await Task.Run(() => { return new StationInvoker().QueryRelatedStations(currentStationId, true, true, true); });
             if (result.IsSuccessful)
             {
                 this.Stations = result.Content.ToList();
@@ -122,7 +123,7 @@ namespace PatrolClient.ViewModel.Notification
                 return;
             }
 
-            var bulletinResult = await TaskEx.Run(() => { return this.Invoker.GetBulletin(MainWindowViewModel.User.Id,true); });
+            var bulletinResult = await Task.Run(() => { return this.Invoker.GetBulletin(MainWindowViewModel.User.Id,true); });
             if (bulletinResult.IsSuccessful)
             {
                 this.Templates = bulletinResult.Content.ToList();
@@ -147,7 +148,7 @@ namespace PatrolClient.ViewModel.Notification
                 ShowMessageDialog("发布失败", err);
                 return;
             }
-            var result = await TaskEx.Run(() => { return this.Invoker.PostData(Bulletin); });
+            var result = await Task.Run(() => { return this.Invoker.PostData(Bulletin); });
             if (result.IsSuccessful)
             {
                 ShowMessageDialog("发布成功", "");

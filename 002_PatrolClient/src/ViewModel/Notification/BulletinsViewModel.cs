@@ -7,6 +7,7 @@ using PatrolWebApi.Invokers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 
 namespace PatrolClient.ViewModel.Notification
 {
@@ -56,7 +57,7 @@ namespace PatrolClient.ViewModel.Notification
 
         private async void DeleteBulletin(Bulletin bulletin)
         {
-            var result = await TaskEx.Run(() => { return (this.Querier as BulletinInvoker).DeleteData("ID", bulletin.Id); });
+            var result = await Task.Run(() => { return (this.Querier as BulletinInvoker).DeleteData("ID", bulletin.Id); });
             if (!result.IsSuccessful)
             {
                 ShowMessageDialog("公告删除失败",result.Message);

@@ -4,6 +4,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
+using System.Threading.Tasks;
 using Microsoft.Practices.Prism.Commands;
 
 namespace PatrolClient.ViewModel.PatrolSetting.Routes
@@ -33,7 +34,7 @@ namespace PatrolClient.ViewModel.PatrolSetting.Routes
             {
                 this.Places[i].Index = i;//设置index
             }
-            var reslut = await TaskEx.Run(() => { return new RouteInvoker().ResetRoutePlacesOrder(this.Route.Id, this.Places.ToList()); });
+            var reslut = await Task.Run(() => { return new RouteInvoker().ResetRoutePlacesOrder(this.Route.Id, this.Places.ToList()); });
             if (reslut.IsSuccessful)
             {
                 ShowMessageDialog("保存成功", "今后将使用新的顺序生成巡检班次和考核结果...");
