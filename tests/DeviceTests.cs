@@ -34,7 +34,7 @@ namespace PatrolTests
 
         public DeviceTests()
         {
-            SerialPortManager.Instance.SetBautRate(9600);
+            SerialPortManager.Instance.SetBaudRate(9600);
         }
 
         public override void Dispose()

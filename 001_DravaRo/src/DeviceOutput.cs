@@ -39,15 +39,14 @@ namespace DravaRo
                 Byte[] bs = new byte[DataLength + 4];
                 bs[0] = HEAD;
                 bs[1] = (Byte)Command;
-                bs[2] = (Byte)DataLength;
+                bs[2] = DataLength;
                 for (int i = 0; i < DataLength; i++)
                 {
                     bs[i + 3] = Data[i];
                 }
-                bs[DataLength + 3] = (Byte)Parity;
+                bs[DataLength + 3] = Parity;
                 return bs;
             }
-            private set { }
         }
     }
 }

@@ -11,7 +11,7 @@ namespace DravaRo
                 if (Check(2))
                 {
                     SerialPortManager.DeviceRecordCountByteLength = 2;
-                    return (int)this.Input.Data[0]*256 + this.Input.Data[1];
+                    return this.Input.Data[0]*256 + this.Input.Data[1];
                 }
                 else
                 {
@@ -19,7 +19,7 @@ namespace DravaRo
                     if (Check(4))
                     {
                         SerialPortManager.DeviceRecordCountByteLength = 4;
-                        return (int)this.Input.Data[0] * 256*256*256 + this.Input.Data[1] * 256 * 256 + this.Input.Data[2] * 256 + this.Input.Data[3];
+                        return this.Input.Data[0] * 256*256*256 + this.Input.Data[1] * 256 * 256 + this.Input.Data[2] * 256 + this.Input.Data[3];
                     }
                     else
                     {

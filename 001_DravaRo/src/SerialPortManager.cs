@@ -80,13 +80,13 @@ namespace DravaRo
 
         System.Timers.Timer ClosePortTimer { get; set; }
 
-        private void ResetCloseTimer(int waitMilSecord = 10000)
+        private void ResetCloseTimer(int waitMilliseconds = 10000)
         {
             ClosePortTimer.Stop();
             ClosePortTimer.Close();
-            if (waitMilSecord > 0)
+            if (waitMilliseconds > 0)
             {
-                ClosePortTimer.Interval = waitMilSecord;
+                ClosePortTimer.Interval = waitMilliseconds;
                 ClosePortTimer.Start();
             }
         }
@@ -109,7 +109,7 @@ namespace DravaRo
         private const String CP210X_NAME = "CP210x";
         private static int ConnectTime = 500;
         public static int DeviceRecordCountByteLength { get; set; } = 2;
-        private static int BautRate;
+        private static int BaudRate;
         List<SerialPort> Devices { get; set; }
         public void CloseDevicePort()
         {
@@ -150,16 +150,16 @@ namespace DravaRo
                 try
                 {
                     SerialPortDebug.w(LOG, "正在尝试连接到端口: " + i);
-                    if (BautRate == 0) 
+                    if (BaudRate == 0) 
                     {
                         throw new Exception("串口初始化失败:请先设置波特率");
                     }
-                    port = new SerialPort(i, BautRate, Parity.None, 8, StopBits.One);
+                    port = new SerialPort(i, BaudRate, Parity.None, 8, StopBits.One);
                     port.Open();
                     for (int j = 1; j <= 5; j++) {
                         Boolean leave = false;
                         SerialPortDebug.w(LOG, "正在向该端口发送AA ");
-                        port.Write(new Byte[] { 0xAA }, 0, 1);
+                        port.Write(new Byte[] { DeviceInput.WAKE }, 0, 1);
                        
                         for (int k = 0; k< 5;k++) {
                             Thread.Sleep(200);
@@ -184,7 +184,7 @@ namespace DravaRo
                         }
                         Byte[] bs = new Byte[port.BytesToRead];
                         port.Read(bs, 0, bs.Length);
-                        if (bs.Length >= 1 && bs[0] == 0xAA)
+                        if (bs.Length >= 1 && bs[0] == DeviceInput.WAKE)
                         {
                             Devices.Add(port);
                             LastCommTime = DateTime.Now;
@@ -255,19 +255,19 @@ namespace DravaRo
                 strs = null;
             }
         }
-        public Boolean SetBautRate(int br)
+        public Boolean SetBaudRate(int baudRate)
         {
             int successCount = 0;
-            BautRate = br;
+            BaudRate = baudRate;
             if (Devices != null)
             {
                 foreach (var i in Devices)
                 {
                     try
                     {
-                        if (i.BaudRate != BautRate)
+                        if (i.BaudRate != BaudRate)
                         {
-                            i.BaudRate = BautRate;
+                            i.BaudRate = BaudRate;
                             successCount += 1;
                         }
                     }

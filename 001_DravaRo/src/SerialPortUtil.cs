@@ -8,7 +8,7 @@ namespace DravaRo
     {
         public static Task<WriteFlow> Write(WriteFlow flow)
         {
-            if (SerialPortManager.Instance.IsWritting != false)
+            if (SerialPortManager.Instance.IsWritting)
             {
                 throw new Exception("串口正在输出,请稍等");
             }
@@ -23,8 +23,7 @@ namespace DravaRo
             WriteFlow f2 = await SerialPortUtil.Write(new GetDeviceID());
             if (f2.Check(5))
             {
-                String DeviceID = (f2 as GetDeviceID).DeviceID;
-                result.Value = DeviceID;
+                result.Value = (f2 as GetDeviceID).DeviceID;
             }
             else
             {
@@ -138,11 +137,11 @@ namespace DravaRo
                 {
                     ProgressAction(i+1);
                 }
-                GetHitRecord patrol = f as GetHitRecord;
+                GetHitRecord hit = f as GetHitRecord;
                 DeviceHitRecord record = new DeviceHitRecord()
                 {
                     Device = device,
-                    Time = patrol.HitTime
+                    Time = hit.HitTime
                 };
                 list.Add(record);
             }

@@ -16,7 +16,7 @@ namespace DravaRo
         {
             public override Byte[] Source {
                 get {
-                    return new Byte[] {0xAA };
+                    return new Byte[] { DeviceInput.WAKE };
                 }
                 
             }
@@ -25,7 +25,7 @@ namespace DravaRo
         {
             public WakeUpInput()
             {
-                this.Source = new Byte[] { 0xAA };
+                this.Source = new Byte[] { WAKE };
             }
         }
     }

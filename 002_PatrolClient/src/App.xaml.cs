@@ -42,7 +42,7 @@ namespace PatrolClient
 
             if (int.TryParse(ConfigurationManager.AppSettings["SerialBaudRate"], out int baudRate))
             {
-                SerialPortManager.Instance.SetBautRate(baudRate);
+                SerialPortManager.Instance.SetBaudRate(baudRate);
             }
 
             if (DateTime.Now - settings.LastCheckVersionTime >= TimeSpan.FromDays(SettingManager.CHECK_UPDATE_PERIOD))
