@@ -135,7 +135,7 @@ namespace PatrolUpdater
 
         public static async Task<bool> RestartUpdaterExeInTempFolder()
         {
-            var result = await Task.Factory.StartNew(() =>
+            return await Task.Factory.StartNew(() =>
             {
                 try
                 {
@@ -151,7 +151,6 @@ namespace PatrolUpdater
                     return false;
                 }
             });
-            return result;
         }
 
         public static async Task<bool> UnZip(string zipFilePath)
