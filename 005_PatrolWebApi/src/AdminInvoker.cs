@@ -1,4 +1,4 @@
-// Paths (chosen): GET api/v1/Admins/reanalysis?stationId=N&begin&end -> object.
+// Paths: GET api/v1/Admins/reanalysis?stationId=N&begin&end -> object.
 using System;
 using PatrolModel.Account;
 

@@ -1,4 +1,4 @@
-// Paths (chosen): GET api/v1/CountInfos/employee?stationId=N&begin&end -> CountInfo;
+// Paths: GET api/v1/CountInfos/employee?stationId=N&begin&end -> CountInfo;
 // GET api/v1/CountInfos/route?stationId=N&begin&end -> CountInfo.
 using System;
 using PatrolModel.App;

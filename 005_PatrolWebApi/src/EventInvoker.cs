@@ -1,7 +1,7 @@
 // Paths: GET api/v1/Events?stationId=N (begin/end not sent); POST/PUT api/v1/Events (Event);
 // DELETE api/v1/Events?Id=N; DELETE api/v1/Events/init?stationId=N;
 // POST api/v1/Events/batch (List<Event>) -> IList<BatchPostResponse>; on failure Status != 1 and
-// Message = JSON array [{"Card":..,"Error":..}] (chosen: the same shape as api/v1/Routes/batch).
+// Message = JSON array [{"Card":..,"Error":..}] (the same shape as api/v1/Routes/batch).
 using System;
 using System.Collections.Generic;
 using System.Net.Http;

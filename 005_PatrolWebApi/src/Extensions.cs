@@ -14,8 +14,7 @@ namespace PatrolWebApi
                 var value = descriptor.GetValue(dynamicObject);
                 if (value != null)
                 {
-                    var strValue = value.ToString();
-                    nvc[descriptor.Name] = strValue;
+                    nvc[descriptor.Name] = value.ToString();
                 }
             }
             return nvc;

@@ -1,4 +1,4 @@
-// Paths (chosen): GET api/v1/LocationRecords/count?begin&end&stationId=N -> IList<LocationRecordCountDto>;
+// Paths: GET api/v1/LocationRecords/count?begin&end&stationId=N -> IList<LocationRecordCountDto>;
 // GET api/v1/LocationRecords?begin&end&userId=N -> IList<LocationRecordDto>.
 using System;
 using System.Collections.Generic;

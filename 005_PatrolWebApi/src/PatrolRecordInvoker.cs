@@ -1,4 +1,4 @@
-// Paths: GET api/v1/PatrolRecords?stationId=N[&begin&end]; with attachments only (chosen key):
+// Paths: GET api/v1/PatrolRecords?stationId=N[&begin&end]; with attachments only:
 // GET api/v1/PatrolRecords?stationId=N[&begin&end]&withAttachments=True (records with Station filled);
 // DELETE api/v1/PatrolRecords/init?stationId=N.
 using System;

@@ -74,7 +74,7 @@ namespace PatrolWebApi
             var nvc = HttpUtility.ParseQueryString(string.Empty);
             nvc["routeId"] = routeId.ToString();
             nvc["placeId"] = placeId.ToString();
-            return DeleteData2(nvc);
+            return DeleteData(nvc);
         }
         /// <summary>
         /// <para>按给定顺序更新路线下岗位的序号．</para>

@@ -71,7 +71,7 @@ namespace PatrolWebApi
                             readingLength += readCount;
                             if (progressReport)
                             {
-                                progress(readingLength * 1.0 / (totalLength * 1.0) * 100);
+                                progress(readingLength * 1.0 / totalLength * 100);
 
                             }
                         }

@@ -161,10 +161,10 @@ namespace PatrolWebApi
         {
             var nvc = HttpUtility.ParseQueryString(string.Empty);
             nvc[keyName] = Convert.ToString(keyValue, CultureInfo.InvariantCulture);
-            return DeleteData2(nvc);
+            return DeleteData(nvc);
         }
 
-        protected ApiResponse DeleteData2(NameValueCollection nvc)
+        protected ApiResponse DeleteData(NameValueCollection nvc)
         {
             return ParseHttpResponse<object>(PatrolHttpClient.DeleteAsync(GetUri(nvc)));
         }
