@@ -10,7 +10,7 @@ using System.Windows;
 
 namespace PatrolClient.View
 {
-	public partial class BasePopupView : ShowMetroDialogView, IInteractionRequestAware
+	public class BasePopupView : ShowMetroDialogView, IInteractionRequestAware
 	{
 		public AbstractPopupViewModel ViewModel { get; set; }
 		public System.Action _FinishInteraction { get; set; }

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 
 namespace PatrolClient.View
 {
-	public partial class ShowMetroDialogView : UserControl
+	public class ShowMetroDialogView : UserControl
 	{
 		public ShowMetroDialogView()
 		{
