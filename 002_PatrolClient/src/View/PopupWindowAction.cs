@@ -114,8 +114,7 @@ namespace PatrolClient.View
                 try
                 {
                     //在content中设置样式会有很多麻烦，这里统一设置外边框样式
-                    ResourceDictionary dic = null;
-                    dic = Application.LoadComponent(new Uri(@"/Resource/Styles/WindowStyle.xaml", UriKind.RelativeOrAbsolute)) as ResourceDictionary;
+                    ResourceDictionary dic = Application.LoadComponent(new Uri(@"/Resource/Styles/WindowStyle.xaml", UriKind.RelativeOrAbsolute)) as ResourceDictionary;
                     if (dic != null)
                     {
                         if (wrapperWindow.Resources.MergedDictionaries.Count > 0)

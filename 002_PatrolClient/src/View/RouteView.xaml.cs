@@ -41,11 +41,11 @@ namespace PatrolClient.View
         {
             if (e.Element == ExportElement.Row)
             {
-                RouteItemVM predecessor = e.Context as RouteItemVM;
-                if (predecessor != null)
+                RouteItemVM routeItem = e.Context as RouteItemVM;
+                if (routeItem != null)
                 {
                     e.Writer.Write("<Row><Cell  ss:Index='1'><Data ss:Type='String' ss:Style='contentStyle'>地点名称</Data></Cell><Cell  ss:Index='2'><Data ss:Type='String' ss:Style='contentStyle'>地点卡号</Data></Cell></Row>");
-                    foreach (PlaceItemVM item in predecessor.Places)
+                    foreach (PlaceItemVM item in routeItem.Places)
                     {
                         e.Writer.Write("<Row><Cell  ss:Index='1'><Data ss:Type='String'>" + SecurityElement.Escape(item.Place.Name) + "</Data></Cell><Cell  ss:Index='2'><Data ss:Type='String'>" + SecurityElement.Escape(item.Place.Card) + "</Data></Cell></Row>");
                     }
@@ -57,8 +57,7 @@ namespace PatrolClient.View
         {
             if (e.Element == ExportElement.Row)
             {
-                GridViewExcelMLVisualExportParameters gridViewExcelMLVisualExportParameters = e.VisualParameters as GridViewExcelMLVisualExportParameters;
-                gridViewExcelMLVisualExportParameters.StyleId = "headerStyle";
+                (e.VisualParameters as GridViewExcelMLVisualExportParameters).StyleId = "headerStyle";
             }
         }
 
