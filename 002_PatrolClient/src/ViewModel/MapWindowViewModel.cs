@@ -27,7 +27,7 @@ namespace PatrolClient.ViewModel
         /// <summary>
         /// 标记地图是否加载完成
         /// </summary>
-        public bool IsMapLoadComplated { get; set; }
+        public bool IsMapLoadCompleted { get; set; }
 
         private bool _IsLoading = true;
         /// <summary>
@@ -78,14 +78,14 @@ namespace PatrolClient.ViewModel
                 SetProperty(ref _SelectedPlace, value);
                 try
                 {
-                    if (IsMapLoadComplated)
+                    if (IsMapLoadCompleted)
                     {
                         WebBrowser.InvokeScript("selectPlace", SelectedPlace?.Id, SelectedPlace?.Name, PLACE_RADIUS);
                     }
                 }
                 catch (Exception)
                 {
-                    IsMapLoadComplated = false;
+                    IsMapLoadCompleted = false;
                 }
             }
         }
@@ -120,7 +120,7 @@ namespace PatrolClient.ViewModel
             ScriptingHelper.MapCompleteAction = () =>
             {
                 ShowLoadMapProgressbar = false;
-                IsMapLoadComplated = true;
+                IsMapLoadCompleted = true;
                 IsLoading = false;
                 ReloadMapPlaces();
             };
@@ -171,7 +171,7 @@ namespace PatrolClient.ViewModel
         /// </summary>
         private void ReloadMapPlaces()
         {
-            if (IsMapLoadComplated)
+            if (IsMapLoadCompleted)
             {
                 WebBrowser.Dispatcher.Invoke(new Action(() =>
                 {

@@ -65,13 +65,13 @@ namespace PatrolClient.ViewModel
                 }
 
                 var relatedStationIds = value?.GetRelatedStations(true, true, true).Select(s => s.StationId) ?? Enumerable.Empty<long>();
-                foreach (var user in Patrollers.Where(e => e.Data.Id != 0))
+                foreach (var user in Patrollers.Where(e => e.Data.Id != User.UndefineEmployeeId))
                 {
                     user.IsShow = relatedStationIds.Contains(user.Data.StationId);
                 }
                 if (SelectedPatroller?.IsShow != true)
                 {
-                    SelectedPatroller = Patrollers.FirstOrDefault(e => e.Data.Id == 0);
+                    SelectedPatroller = Patrollers.FirstOrDefault(e => e.Data.Id == User.UndefineEmployeeId);
                 }
             }
         }
@@ -177,14 +177,14 @@ namespace PatrolClient.ViewModel
         public bool IsWeeklySchedule
         {
             get { return _IsWeeklySchedule; }
-            set { SetProperty(ref _IsWeeklySchedule, value); if (value) { Plan.ScheduleType = 1; } }
+            set { SetProperty(ref _IsWeeklySchedule, value); if (value) { Plan.ScheduleType = Plan.TYPE_WEEKLY; } }
         }
 
         bool _IsMonthlySchedule;
         public bool IsMonthlySchedule
         {
             get { return _IsMonthlySchedule; }
-            set { SetProperty(ref _IsMonthlySchedule, value); if (value) { Plan.ScheduleType = 2; } }
+            set { SetProperty(ref _IsMonthlySchedule, value); if (value) { Plan.ScheduleType = Plan.TYPE_MONTHLY; } }
         }
 
         public ScheduleWeeklyViewModel ScheduleWeeklyVM { get; set; }
@@ -305,8 +305,8 @@ namespace PatrolClient.ViewModel
             DailyEndTime = Plan.PatrolStop;
             PatrolPeriodMinute = (int)Plan.PatrolPeriod.TotalMinutes;
             RestPeriodMinute = (int)Plan.RestPeriod.TotalMinutes;
-            IsWeeklySchedule = (Plan.ScheduleType == 1);
-            IsMonthlySchedule = (Plan.ScheduleType == 2);
+            IsWeeklySchedule = (Plan.ScheduleType == Plan.TYPE_WEEKLY);
+            IsMonthlySchedule = (Plan.ScheduleType == Plan.TYPE_MONTHLY);
             ScheduleWeeklyVM = new ScheduleWeeklyViewModel(Plan);
             ScheduleMonthlyVM = new ScheduleMonthlyViewModel(Plan);
         }
@@ -333,26 +333,26 @@ namespace PatrolClient.ViewModel
                 Patrollers = patrollersResponse.Content.Select(u => new ItemViewModel<User>(u)).ToList();
                 Patrollers.Insert(0, new ItemViewModel<User>(User.UndefineEmployee));
             }
-            else if (patrollersResponse.Status == 0)
+            else if (patrollersResponse.Status == ApiResponseStatus.NONE_DATA)
             {
                 Patrollers = new List<ItemViewModel<User>> { new ItemViewModel<User>(User.UndefineEmployee) };
             }
             else { LoadServerFailed(patrollersResponse.Message); return; }
 
-            var routerInvoker = new RouteInvoker();
-            var routerResponse = await Task.Factory.StartNew(() => routerInvoker.Query(currentStationId, true, true));
-            if (routerResponse.IsSuccessful)
+            var routeInvoker = new RouteInvoker();
+            var routeResponse = await Task.Factory.StartNew(() => routeInvoker.Query(currentStationId, true, true));
+            if (routeResponse.IsSuccessful)
             {
-                Routes = routerResponse.Content.Select(r => new ItemViewModel<Route>(r)).ToList();
+                Routes = routeResponse.Content.Select(r => new ItemViewModel<Route>(r)).ToList();
             }
-            else if (routerResponse.Status == 0)
+            else if (routeResponse.Status == ApiResponseStatus.NONE_DATA)
             {
                 var result = await ShowConfirmDialog.Invoke("请先配置巡检线路,再新增巡检计划", "点击确定跳转到巡检线路配置界面");
                 if (result == MessageDialogResult.Affirmative) { AppContentViewModel.Instance.ShowContent(ContentEnum.SetRoute); }
                 else { AppContentViewModel.Instance.ShowContent(ContentEnum.SetPlan); }
                 return;
             }
-            else { LoadServerFailed(routerResponse.Message); return; }
+            else { LoadServerFailed(routeResponse.Message); return; }
 
             SelectedPatroller = Patrollers.Find(u => u.Data.Id == Plan.EmployeeId.GetValueOrDefault());
             SelectedRoute = Routes.FirstOrDefault(l => l.Data.Id == Plan.RouteId) ?? Routes[0];
@@ -373,12 +373,7 @@ namespace PatrolClient.ViewModel
 
             if (VerifyBaseInfo() && VerifyTimeInfo())
             {
-                var task = Task.Factory.StartNew(() =>
-                {
-                    var response = IsEditMode ? PlanInvoker.PutData(Plan, null) : PlanInvoker.PostData(Plan);
-                    return response;
-                });
-                var response = await task;
+                var response = await Task.Factory.StartNew(() => IsEditMode ? PlanInvoker.PutData(Plan, null) : PlanInvoker.PostData(Plan));
                 if (response.IsSuccessful)
                 {
                     AppStatusViewModel.Instance.ShowInfo("巡检计划保存成功", 3, false);

@@ -63,14 +63,14 @@ namespace PatrolClient.ViewModel
                 }
 
                 var relatedIds = value.GetRelatedStations(true, true, true).Select(s => s.StationId);
-                foreach (var e in Employees.Where(e => e.Data.Id != 0))
+                foreach (var e in Employees.Where(e => e.Data.Id != User.UndefineEmployeeId))
                 {
                     e.IsShow = relatedIds.Contains(e.Data.StationId);
                 }
 
                 if (!SelectedEmployee.IsShow)
                 {
-                    SelectedEmployee = Employees.FirstOrDefault(e => e.Data.Id == 0);
+                    SelectedEmployee = Employees.FirstOrDefault(e => e.Data.Id == User.UndefineEmployeeId);
                 }
             }
         }
@@ -178,7 +178,7 @@ namespace PatrolClient.ViewModel
         {
             Data.StationId = SelectedStation.StationId;
             Data.RouteId = SelectedRoute?.Data.Id ?? -1;
-            Data.EmployeeId = SelectedEmployee.Data.Id == 0 ? null : (long?)SelectedEmployee.Data.Id;
+            Data.EmployeeId = SelectedEmployee.Data.Id == User.UndefineEmployeeId ? null : (long?)SelectedEmployee.Data.Id;
             Data.PatrolStart = Start;
             Data.PatrolStop = Stop;
         }

@@ -55,10 +55,10 @@ namespace PatrolClient.ViewModel
             base.AfterLoadDatas(responseStatus);
             switch (responseStatus)
             {
-                case 0:
+                case ApiResponseStatus.NONE_DATA:
                     AppStatusViewModel.Instance.ShowInfo("没有符合查询条件的数据", 5, false);
                     break;
-                case 1:
+                case ApiResponseStatus.SUCCESSFUL:
                     AppStatusViewModel.Instance.ShowInfo(LanLoader.Load(LanKey.QueryComplete), 2, false);
                     break;
             }
@@ -67,7 +67,7 @@ namespace PatrolClient.ViewModel
         public override void OnSelectedStationChanged(Station selectedStation)
         {
             base.OnSelectedStationChanged(selectedStation);
-            var allAttachments = DisplayDatas.Cast<PatrolRecord>().SelectMany(pr =>
+            var allAttachments = DisplayDatas.SelectMany(pr =>
                 pr.Attachments.Select(att => new AttachmentRecordItemVM(att)
                 {
                     Station = pr.Station.Name,
@@ -107,7 +107,6 @@ namespace PatrolClient.ViewModel
 
         public override void Print(Control control)
         {
-            var gridView = control as RadGridView;
             var records = new List<PatrolRecordReportModel>();
             foreach (ItemViewModel<PatrolRecord> item in DisplayDatas.Select(pr => new ItemViewModel<PatrolRecord>(pr)))
             {

@@ -128,12 +128,10 @@ namespace PatrolClient.ViewModel
 
             ClearMapLocations();
 
-            var usersTask = Task.Run(() => new UserInvoker().QueryPatrollers(SelectedStation.StationId, false));
-
-            var usersResponnse = await usersTask;
-            if (usersResponnse.IsSuccessful)
+            var usersResponse = await Task.Run(() => new UserInvoker().QueryPatrollers(SelectedStation.StationId, false));
+            if (usersResponse.IsSuccessful)
             {
-                Patrollers.AddRange(usersResponnse.Content.Select(s => new PatrollerItemVM()
+                Patrollers.AddRange(usersResponse.Content.Select(s => new PatrollerItemVM()
                 {
                     Patroller = s
                 }));
@@ -250,11 +248,11 @@ namespace PatrolClient.ViewModel
                 }
             };
 
-            var responnse = await Task.Run(() => new StationInvoker().QueryRelatedStations(MainWindowViewModel.UserStation.StationId, false, true, true));
+            var response = await Task.Run(() => new StationInvoker().QueryRelatedStations(MainWindowViewModel.UserStation.StationId, false, true, true));
 
-            if (responnse.IsSuccessful)
+            if (response.IsSuccessful)
             {
-                Stations.AddRange(responnse.Content.ToList());
+                Stations.AddRange(response.Content.ToList());
 
                 SelectedStation = Stations[0];
             }

@@ -38,7 +38,7 @@ namespace PatrolClient.ViewModel
 
         public QueryRecordViewModel()
         {
-            CQuery = new DelegateCommand(new Action(LoadDatas), CanQuery);
+            CQuery = new DelegateCommand(LoadDatas, CanQuery);
             CReset = new DelegateCommand(Reset);
             CPatrolDetail = new DelegateCommand<PatrolRecord>(pr => {
                 new AttachmentsWindow(pr).ShowDialog();
@@ -55,7 +55,7 @@ namespace PatrolClient.ViewModel
             base.AfterLoadDatas(responseStatus);
             switch (responseStatus)
             {
-                case 1:
+                case ApiResponseStatus.SUCCESSFUL:
                     AppStatusViewModel.Instance.ShowInfo(LanLoader.Load(LanKey.QueryComplete), 2);
                     OriginRecords = new List<PatrolRecord>();
                     Datas.ToList().ForEach(p =>
@@ -66,7 +66,7 @@ namespace PatrolClient.ViewModel
                         .FirstOrDefault(s => s.StationId == p.StationId);
                     });
                     break;
-                case 0:
+                case ApiResponseStatus.NONE_DATA:
                     AppStatusViewModel.Instance.ShowInfo("没有符合查询条件的数据", 5);
                     OriginRecords = new List<PatrolRecord>();
                     break;
@@ -88,15 +88,14 @@ namespace PatrolClient.ViewModel
 
         private bool CanQuery()
         {
-            var str = string.Empty;
-            if (DateQueryInfo.CanQuery(out str))
+            if (DateQueryInfo.CanQuery(out var error))
             {
                 Error = null;
                 return true;
             }
             else
             {
-                Error = str;
+                Error = error;
                 return false;
             }
         }
@@ -131,7 +130,6 @@ namespace PatrolClient.ViewModel
             {
                 GridViewDataControl gridViewDataControl = control as GridViewDataControl;
                 if (gridViewDataControl == null) return;
-                var dataControl = control as GridViewDataControl;
                 string defaultExt = "xls";
                 SaveFileDialog dialog = new SaveFileDialog
                 {
@@ -147,7 +145,7 @@ namespace PatrolClient.ViewModel
     "正在导出表格数据...");
                 progressController.SetIndeterminate();
 
-                dataControl.ExportAsync(stream, async () =>
+                gridViewDataControl.ExportAsync(stream, async () =>
                 {
                     // now get started to process the image attachments.
                     AttachmentInvoker invoker = new AttachmentInvoker();
@@ -196,28 +194,28 @@ namespace PatrolClient.ViewModel
                                         var bmp = WebpImageUtil.DecodeFromPath(att.GetLocalFilePath());
                                         bmp.Save(stm, ImageFormat.Png);
                                         var picWidth = bmp.Width;
-                                        var picHeigit = bmp.Height;
+                                        var picHeight = bmp.Height;
                                         int topFromCell = 20;
-                                        int maxHeigit = 545 - topFromCell, maxWidth = 1000;
-                                        bool restrictedByWidth = (double)bmp.Width / maxWidth > (double)bmp.Height / maxHeigit;
-                                        if (bmp.Width > maxWidth || bmp.Height > maxHeigit)
+                                        int maxHeight = 545 - topFromCell, maxWidth = 1000;
+                                        bool restrictedByWidth = (double)bmp.Width / maxWidth > (double)bmp.Height / maxHeight;
+                                        if (bmp.Width > maxWidth || bmp.Height > maxHeight)
                                         {
                                             if (restrictedByWidth)
                                             {
                                                 picWidth = maxWidth;
-                                                picHeigit = picWidth * bmp.Height / bmp.Width;
+                                                picHeight = picWidth * bmp.Height / bmp.Width;
                                             }
                                             else
                                             {
-                                                picHeigit = maxHeigit;
-                                                picWidth = picHeigit * bmp.Width / bmp.Height;
+                                                picHeight = maxHeight;
+                                                picWidth = picHeight * bmp.Width / bmp.Height;
                                             }
                                         }
                                         bmp.Dispose();
                                         if (picWidth > ws.Cells.GetColumnWidthPixel(cell.Column))
                                             ws.Cells.SetColumnWidthPixel(cell.Column, picWidth);
-                                        if (picHeigit > ws.Cells.GetRowHeightPixel(cell.Row))
-                                            ws.Cells.SetRowHeightPixel(cell.Row, picHeigit);
+                                        if (picHeight > ws.Cells.GetRowHeightPixel(cell.Row))
+                                            ws.Cells.SetRowHeightPixel(cell.Row, picHeight);
 
                                         var picIndex = ws.Pictures.Add(cell.Row, cell.Column, stm);
                                         var pic = ws.Pictures[picIndex];

@@ -114,10 +114,10 @@ namespace PatrolClient.ViewModel
             base.AfterLoadDatas(responseStatus);
             switch (responseStatus)
             {
-                case 0:
+                case ApiResponseStatus.NONE_DATA:
                     AppStatusViewModel.Instance.ShowError("当前站点没有敲击记录...");
                     break;
-                case 1:
+                case ApiResponseStatus.SUCCESSFUL:
                     InfoVM.Append("敲击记录读取成功.");
                     break;
                 default:
@@ -145,7 +145,7 @@ namespace PatrolClient.ViewModel
         public override void Print(Control control)
         {
             var hits = (control as Telerik.Windows.Controls.RadGridView).Items.Cast<HitRecord>().ToList();
-            PatrolClient.Print.StiReportUtil.ShowSimpleListReport("Hits.mrt", hits.ToList(), LanLoader.Load("HitPrintTitle"), LanLoader.Load("HitPrintMessage", hits.Count));
+            PatrolClient.Print.StiReportUtil.ShowSimpleListReport("Hits.mrt", hits, LanLoader.Load("HitPrintTitle"), LanLoader.Load("HitPrintMessage", hits.Count));
         }
     }
 }

@@ -167,9 +167,9 @@ namespace PatrolClient.ViewModel
 
         public override void Print(System.Windows.Controls.Control control)
         {
-            var records = control as RadGridView;
+            var gridView = control as RadGridView;
             var reportModels = new List<PatrolRecordReportModel>();
-            foreach (var item in records.Items)
+            foreach (var item in gridView.Items)
             {
                 reportModels.Add(new PatrolRecordReportModel((PatrolRecord)item));
             }

@@ -203,7 +203,7 @@ namespace PatrolClient.ViewModel
         /// <summary>
         /// 根据当前选择的站点，过滤出来响应的数据
         /// </summary>
-        private void FiltedDatas(Station selectedStation)
+        private void FilterDatas(Station selectedStation)
         {
             // Merging is switched off before Results is replaced and set back to Vertical
             // afterwards, so the bound grid sees a merge change after the new rows are in place.
@@ -255,7 +255,7 @@ namespace PatrolClient.ViewModel
         {
             // The base handler runs first, then the rows are rebuilt for the new station.
             base.OnSelectedStationChanged(selectedStation);
-            FiltedDatas(selectedStation);
+            FilterDatas(selectedStation);
             
         }
         

@@ -22,7 +22,7 @@ namespace PatrolClient.ViewModel
         {
             SerialPortManager.Instance.AddListener(this);
             IsRFID = true;
-            this.CSendRoutes = new DelegateCommand(this.SendMap, () =>Datas?.Count>0&&!SerialPortManager.Instance.IsWritting);
+            this.CSendRoutes = new DelegateCommand(this.SendRoutes, () =>Datas?.Count>0&&!SerialPortManager.Instance.IsWritting);
             BatchAddVM = new BatchAddViewModel("批量添加", OnBatchAdd);
         }
 
@@ -37,7 +37,7 @@ namespace PatrolClient.ViewModel
             RefreshBatchAddRoutes();
         }
 
-        public async void SendMap() {
+        public async void SendRoutes() {
             if ((await ShowConfirmDialog(LanLoader.Load(LanKey.RouteSettingSendToDeviceConfirm), LanLoader.Load(LanKey.RouteSettingSendToDeviceConfirmExp))) == MahApps.Metro.Controls.Dialogs.MessageDialogResult.Negative) {
                 return;
             }
@@ -79,7 +79,7 @@ namespace PatrolClient.ViewModel
                 return true;
             } else {
                 try {
-                    List<BatchPostResponse> responses = JsonConvert.DeserializeObject(apiResponse.Message, typeof(List<BatchPostResponse>)) as List<BatchPostResponse>;
+                    List<BatchPostResponse> responses = JsonConvert.DeserializeObject<List<BatchPostResponse>>(apiResponse.Message);
                     foreach (BatchPostResponse resp in responses) {
                         int findIndex = selectItems.FindIndex((i) => { return i.Card == resp.Card; });
                         if (findIndex >= 0) {

@@ -113,9 +113,9 @@ namespace PatrolClient.ViewModel
             set
             {
                 SetProperty(ref selectAll, value);
-                foreach (var routeItem in Users)
+                foreach (var userItem in Users)
                 {
-                    routeItem.Selected = value;
+                    userItem.Selected = value;
                 }
                 CConfirm.RaiseCanExecuteChanged();
             }

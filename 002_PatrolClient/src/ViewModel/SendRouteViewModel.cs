@@ -58,7 +58,7 @@ namespace PatrolClient.ViewModel
             var routes = Routes.ToList();
             routes = routes.FindAll(u => u.Selected);
 
-            //  清空敬爱器巡检点信息
+            //  清空巡检器巡检点信息
             var flow = await SerialPortUtil.Write(new ClearPlaceInfo());
             if (flow.Check())
             {

@@ -1,5 +1,6 @@
 using Microsoft.Practices.Prism.Commands;
 using PatrolClient.Settings;
+using PatrolModel.Account;
 using PatrolModel.Group;
 using PatrolWebApi;
 using System.Threading.Tasks;
@@ -56,7 +57,7 @@ namespace PatrolClient.ViewModel
             LoadSettings();
             CConfirm = new DelegateCommand(Save, () => !IsSaving);
 
-            if (MainWindowViewModel.User.RoleType == 9)
+            if (MainWindowViewModel.User.RoleType == Role.SystemManager)
             {
                 ShowReadCardSettings = true;
                 RepeatRecordIntervals = MainWindowViewModel.UserStation.StationInfo.PatrolRecordSaveIntervals;

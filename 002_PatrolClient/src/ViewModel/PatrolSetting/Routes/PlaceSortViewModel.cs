@@ -34,14 +34,14 @@ namespace PatrolClient.ViewModel.PatrolSetting.Routes
             {
                 this.Places[i].Index = i;//设置index
             }
-            var reslut = await Task.Run(() => { return new RouteInvoker().ResetRoutePlacesOrder(this.Route.Id, this.Places.ToList()); });
-            if (reslut.IsSuccessful)
+            var result = await Task.Run(() => { return new RouteInvoker().ResetRoutePlacesOrder(this.Route.Id, this.Places.ToList()); });
+            if (result.IsSuccessful)
             {
                 ShowMessageDialog("保存成功", "今后将使用新的顺序生成巡检班次和考核结果...");
             }
             else
             {
-                ShowMessageDialog("保存失败,请重试", reslut.Message);
+                ShowMessageDialog("保存失败,请重试", result.Message);
             }
             window.Close();
         }
