@@ -20,7 +20,6 @@ using PatrolModel.Records;
 using Newtonsoft.Json;
 using PatrolModel.Account;
 using PatrolModel.Setting;
-using PatrolModel.Api;
 using PatrolModel.Group;
 using PatrolModel.Extension;
 
@@ -222,7 +221,7 @@ namespace PatrolModel.Extention
         {
             var record = new CardRecord
             {
-                Type = "RFID_USB",
+                Type = CardRecord.TYPE_RFID_USB,
                 Time = placeCardTime,
                 Card = placeCard,
                 Device = deviceId
@@ -241,7 +240,7 @@ namespace PatrolModel.Extention
         {
             var record = new CardRecord
             {
-                Type = "RFID_NBIOT",
+                Type = CardRecord.TYPE_RFID_NBIOT,
                 Time = placeCardTime,
                 Card = placeCard,
                 Device = deviceId,
@@ -279,11 +278,11 @@ namespace PatrolModel.Extention
             // null-type one.
             switch (cardRecord.Type)
             {
-                case "RFID_USB":
+                case CardRecord.TYPE_RFID_USB:
                     if (cardRecord.Device == null)
                         error = "机号不能为空";
                     break;
-                case "RFID_NBIOT":
+                case CardRecord.TYPE_RFID_NBIOT:
                     if (cardRecord.NbIotId == null)
                         error = "NB-IOT-ID不能为空";
                     if (cardRecord.Device == null)
@@ -625,8 +624,8 @@ namespace PatrolModel.Account
 
         private string _Card;
         /// <summary>
-        /// Each setter goes through BindableBase.SetProperty, which raises PropertyChanged only
-        /// when the new value differs.
+        /// Each setter goes through BindableBase.SetProperty, which stores the value and raises
+        /// PropertyChanged on every set.
         /// </summary>
         public string Card
         {

@@ -16,7 +16,7 @@ namespace PatrolModel.Extension
         {
             switch (plan.ScheduleType)
             {
-                case 1:
+                case Plan.TYPE_WEEKLY:
                     if (plan.ScheduleWeekly == null)
                         return false;
                     switch (date.DayOfWeek)
@@ -37,7 +37,7 @@ namespace PatrolModel.Extension
                             return plan.ScheduleWeekly.Saturday;
                     }
                     break;
-                case 2:
+                case Plan.TYPE_MONTHLY:
                     var scheduleMonthly = plan.ScheduleMonthlys?.Find(sm => sm.YearMonth.Year == date.Year && sm.YearMonth.Month == date.Month);
                     if (scheduleMonthly == null)
                         return false;
@@ -99,9 +99,9 @@ namespace PatrolModel.Extension
         {
             switch (plan.ScheduleType)
             {
-                case 1:
+                case Plan.TYPE_WEEKLY:
                     return "按周排班";
-                case 2:
+                case Plan.TYPE_MONTHLY:
                     return "按月排班";
             }
             return "未知";

@@ -47,32 +47,32 @@ namespace PatrolModel.Verify
                     throw new Exception("");
                 case PlaceType.GPS:
 
-                    string[] ss = card.Split(',');
+                    string[] gpsParts = card.Split(',');
 
-                    if (ss.Length != 2)
+                    if (gpsParts.Length != 2)
                     {
                         error = "GPS坐标格式错误";
                         return false;
                     }
 
-                    if (!double.TryParse(ss[0], out var a) || !double.TryParse(ss[1],out var b))
+                    if (!double.TryParse(gpsParts[0], out _) || !double.TryParse(gpsParts[1], out _))
                     {
                         error = "GPS坐标格式错误";
                         return false;
                     }
                     break;
                 case PlaceType.GPS_BarCode:
-                    string[] sss = card.Split(',');
+                    string[] gpsBarCodeParts = card.Split(',');
 
-                    if (sss.Length != 3)
+                    if (gpsBarCodeParts.Length != 3)
                     {
                         error = "GPS坐标与二维码格式错误";
                         return false;
                     }
 
-                    if (!double.TryParse(sss[0], out var x) ||
-                        !double.TryParse(sss[1], out var y) ||
-                        string.IsNullOrWhiteSpace(sss[2]))
+                    if (!double.TryParse(gpsBarCodeParts[0], out _) ||
+                        !double.TryParse(gpsBarCodeParts[1], out _) ||
+                        string.IsNullOrWhiteSpace(gpsBarCodeParts[2]))
                     {
                         error = "GPS坐标与二维码格式错误";
                         return false;

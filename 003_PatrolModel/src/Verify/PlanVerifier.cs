@@ -41,8 +41,8 @@ namespace PatrolModel.Verify
                 error = "休息时间必须大于等于 0 分钟";
                 return false;
             }
-            DateTime tDay = new DateTime(2018, 11, 1);
-            if (plan.BeginDate < tDay)
+            DateTime earliestDate = new DateTime(2018, 11, 1);
+            if (plan.BeginDate < earliestDate)
             {
                 error = "请输入正确的计划开始日期";
                 return false;
@@ -55,7 +55,7 @@ namespace PatrolModel.Verify
                     return false;
                 }
             }
-            if (plan.GeneratedDate < tDay)
+            if (plan.GeneratedDate < earliestDate)
             {
                 plan.GeneratedDate = DateTime.Now;
             }
