@@ -24,9 +24,9 @@ namespace PatrolClient.Selector
                     // so no template is chosen.
                     switch (data.ScheduleType)
                     {
-                        case 1:
+                        case Plan.TYPE_WEEKLY:
                             return this.WeeklyTemplate;
-                        case 2:
+                        case Plan.TYPE_MONTHLY:
                             return this.MonthlyTemplate;
                         default:
                             return null;

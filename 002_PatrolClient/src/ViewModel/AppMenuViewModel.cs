@@ -94,7 +94,7 @@ namespace PatrolClient.ViewModel
             mainPlanSetting.SubItems.Add(new MenuItem(ContentEnum.SetPlan, "SetFrequence", DisableForPatroller(user)));
 
             //mainSysystem
-            mainSystsem.SubItems.Add(new MenuItem(ContentEnum.SystemInit, "SystemInit", user?.RoleType == 9));
+            mainSystsem.SubItems.Add(new MenuItem(ContentEnum.SystemInit, "SystemInit", user?.RoleType == Role.SystemManager));
             mainSystsem.SubItems.Add(new MenuItem(ContentEnum.DeviceTest, "DeviceTest", StationInfo?.RFID == true));
             mainSystsem.SubItems.Add(new MenuItem(ContentEnum.ChangePassword, "ChangePassword", true));
             mainSystsem.SubItems.Add(new MenuItem(ContentEnum.Reanalysis, "Reanalysis", DisableForPatroller(user)));

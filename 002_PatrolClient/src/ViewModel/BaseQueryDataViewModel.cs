@@ -69,10 +69,10 @@ namespace PatrolClient.ViewModel
 
                     switch (response.Status)
                     {
-                        case 0:
+                        case ApiResponseStatus.NONE_DATA:
                             Datas = new ObservableCollection<T>();
                             break;
-                        case 1:
+                        case ApiResponseStatus.SUCCESSFUL:
                             Datas = new ObservableCollection<T>(response.Content);
                             break;
                         default:
@@ -126,7 +126,7 @@ namespace PatrolClient.ViewModel
         {
             OnSelectedStationChanged(AppStationsViewModel.Instance.SelectedStation);
 
-            if (responseStatus == 1)
+            if (responseStatus == ApiResponseStatus.SUCCESSFUL)
                 UpdateExportStatus();
         }
 

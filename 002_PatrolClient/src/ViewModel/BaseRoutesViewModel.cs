@@ -67,7 +67,7 @@ namespace PatrolClient.ViewModel
         }
 
         protected override void AfterLoadDatas(int responseStatus) {
-            if (responseStatus != -1) {
+            if (responseStatus != ApiResponseStatus.FAILED) {
                 if (Datas?.Count > 0) {
                     RouteItems = new ObservableCollection<RouteItemVM>(Datas.Select((r) => { return new RouteItemVM(r); }).ToList());
                 }

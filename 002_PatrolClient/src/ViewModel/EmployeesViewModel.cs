@@ -53,7 +53,7 @@ namespace PatrolClient.ViewModel
             this.CAddPatroller = new DelegateCommand(AddPatroller, () => AppStationsViewModel.Instance.SelectedStation.IsFinalStation);
             // Enabled only when at least one loaded user has RoleType 11 and the port is not
             // writing. A null Datas gives a null count, and null > 0 is false.
-            this.CSendPatroller = new DelegateCommand(SendPatroller, () => this.Datas?.ToList().Count(u => u.RoleType == 11) > 0 && !SerialPortManager.Instance.IsWritting);
+            this.CSendPatroller = new DelegateCommand(SendPatroller, () => this.Datas?.ToList().Count(u => u.RoleType == Role.Patroller) > 0 && !SerialPortManager.Instance.IsWritting);
             this.SendPatrollerPopupRequest = new Microsoft.Practices.Prism.Interactivity.InteractionRequest.InteractionRequest<Microsoft.Practices.Prism.Interactivity.InteractionRequest.INotification>();
         }
 
@@ -69,7 +69,7 @@ namespace PatrolClient.ViewModel
         private User InitialManager =>
                     new User
                     {
-                        RoleType = 10,
+                        RoleType = Role.Manager,
                         StationId = AppStationsViewModel.Instance.SelectedStation.StationId,
                         Station = AppStationsViewModel.Instance.SelectedStation,
                         UserInfo = new UserInfo()
@@ -88,7 +88,7 @@ namespace PatrolClient.ViewModel
         {
             var patrollerInit = new User
             {
-                RoleType = 11,
+                RoleType = Role.Patroller,
                 StationId = AppStationsViewModel.Instance.SelectedStation.StationId,
                 Station = AppStationsViewModel.Instance.SelectedStation,
                 UserInfo = new UserInfo()
@@ -126,7 +126,7 @@ namespace PatrolClient.ViewModel
             // A Negative answer cancels. The dialog texts come from LanLoader by key.
             if (await ShowConfirmDialog.Invoke(LanLoader.Load("WorkerSendToDeviceRequestTitle"), LanLoader.Load("WorkerSendToDeviceRequestMessage")) == MessageDialogResult.Negative) return;
             // The dialog gets a list made here from the RoleType 11 users.
-            this.SendPatrollerPopupRequest.Raise(new SendPatrollerViewModel(this.Datas.Where(u => u.RoleType == 11).ToList()));
+            this.SendPatrollerPopupRequest.Raise(new SendPatrollerViewModel(this.Datas.Where(u => u.RoleType == Role.Patroller).ToList()));
         }
 
         public void onPortWrittingStateChanged(bool isWrite)

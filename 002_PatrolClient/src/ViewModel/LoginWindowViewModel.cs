@@ -181,7 +181,7 @@ namespace PatrolClient.ViewModel
             var patrolExeVersionInfo = FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location);
             var response = await Task.Factory.StartNew(() => Invoker.Login(Code,Account,Password,patrolExeVersionInfo.FileVersion));
             // Status 1 is the only value treated as success.
-            if (response.Status == 1)
+            if (response.Status == ApiResponseStatus.SUCCESSFUL)
             {
                 var user = response.Content;
 
