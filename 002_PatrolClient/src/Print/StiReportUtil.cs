@@ -20,11 +20,11 @@ namespace PatrolClient.Print
         public static void ShowSimpleListReport<T>(string mrtFileName, List<T> list, string reportName, string reportDesc = null, bool design = false)
         {
             StiReport report = new StiReport();
-            Assembly ass = Assembly.GetExecutingAssembly();
+            Assembly assembly = Assembly.GetExecutingAssembly();
             // The path is the executable's directory, then _Resources\Report, then the template
             // file name.
-            string resDir = ass.Location.Remove(ass.Location.LastIndexOf("\\")) + $"\\_Resources\\Report\\" + mrtFileName;
-            report.Load(resDir);
+            string mrtFilePath = assembly.Location.Remove(assembly.Location.LastIndexOf("\\")) + $"\\_Resources\\Report\\" + mrtFileName;
+            report.Load(mrtFilePath);
             // The template is loaded before the empty check. An empty list shows a message and
             // opens no report.
             if (list.Count == 0)

@@ -23,7 +23,7 @@ namespace PatrolClient.Selector
             {
                 // The failed-state check comes first, so a failed item shows the error template
                 // whatever its attachment type is.
-                if (itemVm.State == AttachmentsWindowViewModel.AttachmentItemVM.STATE__FAILED)
+                if (itemVm.State == AttachmentsWindowViewModel.AttachmentItemVM.STATE_FAILED)
                 {
                     return this.ErrorTemplate;
                 }

@@ -78,10 +78,10 @@ namespace PatrolClient.ViewModel
                 var alarms = Alarms.Where(a => a.IsSelect).ToList();
                 for (var i = 0; i < alarms.Count; i++)
                 {
-                    var flow1 = await SerialPortUtil.Write(new SetAlarm(i, alarms[i].AlarmTime.Value));
-                    if (!flow1.Check())
+                    var setFlow = await SerialPortUtil.Write(new SetAlarm(i, alarms[i].AlarmTime.Value));
+                    if (!setFlow.Check())
                     {
-                        errorStr = flow1.Result.ToLanString();
+                        errorStr = setFlow.Result.ToLanString();
                         break;
                     }
                 }

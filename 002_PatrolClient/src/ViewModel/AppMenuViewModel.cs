@@ -44,7 +44,7 @@ namespace PatrolClient.ViewModel
         /// Yields true only when Role.IsManager accepts the user's role type; a null user passes
         /// null. The result is used as an enable flag.
         /// </summary>
-        private readonly Func<User, bool> DisableForPatroller = user => Role.IsManager(user?.RoleType);
+        private readonly Func<User, bool> EnableForManager = user => Role.IsManager(user?.RoleType);
 
         private AppMenuViewModel() { }
 
@@ -64,7 +64,7 @@ namespace PatrolClient.ViewModel
                 SubItems = new ObservableCollection<MenuItem>()
             };
 
-            MenuItem mainSystsem = new MenuItem(LanLoader.Load(LanKey.MenuSystem), "Main_System")
+            MenuItem mainSystem = new MenuItem(LanLoader.Load(LanKey.MenuSystem), "Main_System")
             {
                 SubItems = new ObservableCollection<MenuItem>()
             };
@@ -87,19 +87,19 @@ namespace PatrolClient.ViewModel
             mainQuery.SubItems.Add(new MenuItem(ContentEnum.BulletinList, "BulletinList", true));
 
             //mainPlanSetting
-            mainPlanSetting.SubItems.Add(new MenuItem(ContentEnum.SetWorker, "SetUsers", DisableForPatroller(user)));
-            mainPlanSetting.SubItems.Add(new MenuItem(ContentEnum.SetDevice, "SetDevice", DisableForPatroller(user) && StationInfo?.RFID == true));
-            mainPlanSetting.SubItems.Add(new MenuItem(ContentEnum.SetRoute, "SetRoute", DisableForPatroller(user)));
-            mainPlanSetting.SubItems.Add(new MenuItem(ContentEnum.SetEvent, "SetEvent", DisableForPatroller(user) && StationInfo?.RFID == true));
-            mainPlanSetting.SubItems.Add(new MenuItem(ContentEnum.SetPlan, "SetFrequence", DisableForPatroller(user)));
+            mainPlanSetting.SubItems.Add(new MenuItem(ContentEnum.SetWorker, "SetUsers", EnableForManager(user)));
+            mainPlanSetting.SubItems.Add(new MenuItem(ContentEnum.SetDevice, "SetDevice", EnableForManager(user) && StationInfo?.RFID == true));
+            mainPlanSetting.SubItems.Add(new MenuItem(ContentEnum.SetRoute, "SetRoute", EnableForManager(user)));
+            mainPlanSetting.SubItems.Add(new MenuItem(ContentEnum.SetEvent, "SetEvent", EnableForManager(user) && StationInfo?.RFID == true));
+            mainPlanSetting.SubItems.Add(new MenuItem(ContentEnum.SetPlan, "SetFrequence", EnableForManager(user)));
 
-            //mainSysystem
-            mainSystsem.SubItems.Add(new MenuItem(ContentEnum.SystemInit, "SystemInit", user?.RoleType == Role.SystemManager));
-            mainSystsem.SubItems.Add(new MenuItem(ContentEnum.DeviceTest, "DeviceTest", StationInfo?.RFID == true));
-            mainSystsem.SubItems.Add(new MenuItem(ContentEnum.ChangePassword, "ChangePassword", true));
-            mainSystsem.SubItems.Add(new MenuItem(ContentEnum.Reanalysis, "Reanalysis", DisableForPatroller(user)));
-            mainSystsem.SubItems.Add(new MenuItem(ContentEnum.OperateLog, "SystemLog", DisableForPatroller(user)));
-            mainSystsem.SubItems.Add(new MenuItem(ContentEnum.Settings, "Settings", DisableForPatroller(user)));
+            //mainSystem
+            mainSystem.SubItems.Add(new MenuItem(ContentEnum.SystemInit, "SystemInit", user?.RoleType == Role.SystemManager));
+            mainSystem.SubItems.Add(new MenuItem(ContentEnum.DeviceTest, "DeviceTest", StationInfo?.RFID == true));
+            mainSystem.SubItems.Add(new MenuItem(ContentEnum.ChangePassword, "ChangePassword", true));
+            mainSystem.SubItems.Add(new MenuItem(ContentEnum.Reanalysis, "Reanalysis", EnableForManager(user)));
+            mainSystem.SubItems.Add(new MenuItem(ContentEnum.OperateLog, "SystemLog", EnableForManager(user)));
+            mainSystem.SubItems.Add(new MenuItem(ContentEnum.Settings, "Settings", EnableForManager(user)));
 
             //mainHelp
             mainHelp.SubItems.Add(new MenuItem(ContentEnum.AboutUs, "AboutUs", true));
@@ -108,7 +108,7 @@ namespace PatrolClient.ViewModel
             // both. Insert(0) puts station setup first in its group.
             if (!user.Station.IsFinalStation)
             {
-                mainPlanSetting.SubItems.Insert(0, new MenuItem(ContentEnum.SetStation, "SetStation", DisableForPatroller(user)));
+                mainPlanSetting.SubItems.Insert(0, new MenuItem(ContentEnum.SetStation, "SetStation", EnableForManager(user)));
             }
 
             // Query, system and help are added whenever they hold any items, enabled or not.
@@ -122,9 +122,9 @@ namespace PatrolClient.ViewModel
             {
                 MainMenuItems.Add(mainPlanSetting);
             }
-            if (mainSystsem.SubItems?.Count > 0)
+            if (mainSystem.SubItems?.Count > 0)
             {
-                MainMenuItems.Add(mainSystsem);
+                MainMenuItems.Add(mainSystem);
             }
             if (mainHelp.SubItems?.Count > 0)
             {

@@ -63,13 +63,13 @@ namespace PatrolClient.ViewModel
             List<Event> events = new List<Event>();
             foreach (var item in selectedItems)
             {
-                var planItem = new Event()
+                var newEvent = new Event()
                 {
                     Card = item.Card,
                     Name = item.Name,
                     StationId = SelectedStationId,
                 };
-                events.Add(planItem);
+                events.Add(newEvent);
             }
             var response= (Querier as EventInvoker).BatchPost(events);
             if (response.IsSuccessful)

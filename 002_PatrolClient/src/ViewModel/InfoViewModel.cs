@@ -67,9 +67,9 @@ namespace PatrolClient.ViewModel
         }
         public void Append(params LanKey[] Lan)
         {
-            foreach (var str in Lan)
+            foreach (var key in Lan)
             {
-                ResultBuilder.Append(LanLoader.Load(str));
+                ResultBuilder.Append(LanLoader.Load(key));
             }
             ResultBuilder.Append("\n");
             Result = ResultBuilder.ToString();

@@ -116,7 +116,7 @@ namespace PatrolClient.ViewModel.Custom
 
             public readonly static int STATE_LOADING = 1;
             public readonly static int STATE_LOADED = 2;
-            public readonly static int STATE__FAILED = 3;
+            public readonly static int STATE_FAILED = 3;
 
             public DelegateCommand CStateClick { get; set; }
             public DelegateCommand CContentClick { get; set; }
@@ -137,7 +137,7 @@ namespace PatrolClient.ViewModel.Custom
                 {
                     SetProperty(ref _State, value);
                     IsBusy = State == STATE_LOADING;
-                    ShowStateIcon = State == STATE__FAILED;
+                    ShowStateIcon = State == STATE_FAILED;
                     Error = "文件下载失败";
                     OnPropertyChanged(nameof(Attachment));
                 }
@@ -165,7 +165,7 @@ namespace PatrolClient.ViewModel.Custom
                 {
                     LocalFilePath = ExternalMethodUtil.GetLocalFilePath(Attachment);
                 }
-                State = loaded ? STATE_LOADED : STATE__FAILED;
+                State = loaded ? STATE_LOADED : STATE_FAILED;
             }
 
             /// <summary>
@@ -201,7 +201,7 @@ namespace PatrolClient.ViewModel.Custom
                     }
                     else
                     {
-                        State = STATE__FAILED;
+                        State = STATE_FAILED;
                     }
                 });
             }
@@ -212,7 +212,7 @@ namespace PatrolClient.ViewModel.Custom
                 // nothing.
                 CStateClick = new DelegateCommand(() =>
                 {
-                    if (State == STATE__FAILED)
+                    if (State == STATE_FAILED)
                     {
                         Retry();
                     }
