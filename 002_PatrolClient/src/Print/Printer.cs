@@ -20,8 +20,7 @@ namespace PatrolClient.Print
             // as the starting setting.
             pDialog.PrintTicket.PageScalingFactor = 90;
             // Only an explicit true prints; cancelling or closing the dialog prints nothing.
-            bool? r = pDialog.ShowDialog();
-            if (r == true)
+            if (pDialog.ShowDialog() == true)
             {
                 pDialog.PrintVisual(element, "");
             }

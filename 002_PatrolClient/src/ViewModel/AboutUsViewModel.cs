@@ -52,11 +52,10 @@ namespace PatrolClient.ViewModel
             VersionInvoker invoker = new VersionInvoker();
             try
             {
-                var currentVersion = PatrolVersion;
                 var response = invoker.QueryLatestVersion("windows");
                 if (response.IsSuccessful)
                 {
-                    switch (response.Content.Compare(currentVersion))
+                    switch (response.Content.Compare(PatrolVersion))
                     {
                         case PatrolModel.Extention.ClientVersionExtension.VersionCompareResult.LATEST:
                             MessageBox.Show("当前已是最新版本");

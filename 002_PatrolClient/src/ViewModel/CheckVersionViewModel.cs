@@ -133,8 +133,7 @@ namespace PatrolClient.ViewModel
 
                 Status = "正在连接服务器...\n";
 
-                var listTask = Task.Factory.StartNew(() => new VersionInvoker().QueryLatestVersion("windows"));
-                var res = await listTask;
+                var res = await Task.Factory.StartNew(() => new VersionInvoker().QueryLatestVersion("windows"));
                 ShowProgress = false;
                 if (res.IsSuccessful)
                 {
@@ -210,7 +209,7 @@ namespace PatrolClient.ViewModel
                     Indeterminate = false;
                     for (int i = 0; i < waitTime; i += 100)
                     {
-                        ProgressValue = (int)(i * 100.0 / (waitTime * 1.0));
+                        ProgressValue = (int)(i * 100.0 / waitTime);
                         Thread.Sleep(100);
                     }
                 });

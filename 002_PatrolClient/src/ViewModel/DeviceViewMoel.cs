@@ -47,8 +47,7 @@ namespace PatrolClient.ViewModel
         protected override string ExportFileName => "巡检设备";
         public override void Print(System.Windows.Controls.Control control)
         {
-            var items = (control as GridViewDataControl).Items.Cast<Device>();
-            var list = items.ToList();
+            var list = (control as GridViewDataControl).Items.Cast<Device>().ToList();
             // The control must be a GridViewDataControl, and the subtitle shows how many rows are
             // printed.
             StiReportUtil.ShowSimpleListReport("Devices.mrt", list, "巡检设备", $"总记录数: {list.Count.ToString()}", false);

@@ -149,8 +149,7 @@ namespace PatrolClient.ViewModel
         {
             // The control must be a GridViewDataControl, and the report uses its Items in grid
             // order.
-            var items = (control as GridViewDataControl).Items.Cast<User>();
-            var list = items.ToList();
+            var list = (control as GridViewDataControl).Items.Cast<User>().ToList();
 
             StiReportUtil.ShowSimpleListReport("Employees.mrt", list, LanLoader.Load("WorkerPrintTitle"), LanLoader.Load("WorkerPrintMessage", list.Count), false);
         }

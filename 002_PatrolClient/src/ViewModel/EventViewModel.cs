@@ -81,7 +81,7 @@ namespace PatrolClient.ViewModel
             {
                 try
                 {
-                    var errors = JsonConvert.DeserializeObject(response.Message, typeof(List<BatchPostResponse>)) as List<BatchPostResponse>;
+                    var errors = JsonConvert.DeserializeObject<List<BatchPostResponse>>(response.Message);
                     foreach (var resp in errors)
                     {
                         var errorIndex = selectedItems.FindIndex(i => i.Card == resp.Card);

@@ -22,9 +22,7 @@ namespace PatrolManager.Models
 
         public List<SavedAccount> GetSavedAccounts()
         {
-            var result = DAO.GetAllSavedAccount();
-            int count = result.Item1;
-            List<SavedAccount> list = result.Item2;
+            var (count, list) = DAO.GetAllSavedAccount();
             if (count > 0)
             {
                 return list;
@@ -36,7 +34,7 @@ namespace PatrolManager.Models
         {
             if (!user.SavePassword)
                 user.Password = null;
-            if (DAO.GetUser(user.Account).Item1)
+            if (DAO.GetUser(user.Account).ok)
             {
                 return DAO.UpdateUser(user);
             }

@@ -159,8 +159,7 @@ namespace PatrolClient.ViewModel.Custom
             {
                 PatrolWebApi.AttachmentInvoker invoker = new PatrolWebApi.AttachmentInvoker();
                 State = STATE_LOADING;
-                Task<bool> result = invoker.DownloadAttachment(Attachment.Content, ExternalMethodUtil.GetLocalFilePath(Attachment));
-                bool loaded = await result;
+                bool loaded = await invoker.DownloadAttachment(Attachment.Content, ExternalMethodUtil.GetLocalFilePath(Attachment));
                 if (loaded)
                 {
                     LocalFilePath = ExternalMethodUtil.GetLocalFilePath(Attachment);
