@@ -86,7 +86,6 @@ namespace PatrolClient.ViewModel
             new AppContentItemVM(ContentEnum.Error, LanLoader.Load(LanKey.SYSTEM_ERROR)),
             new AppContentItemVM(ContentEnum.Reanalysis, "重新分析"),
 
-            //新增加
             new AppContentItemVM(ContentEnum.BulletinList, "公告列表"),
             new AppContentItemVM(ContentEnum.BulletinDetail, "公告详情"),
             new AppContentItemVM(ContentEnum.BulletinTemplate, "公告模板"),
@@ -365,7 +364,6 @@ namespace PatrolClient.ViewModel
                 case ContentEnum.QueryAttachments:
                     return new View.QueryAttachmentsView();
 
-                //新增加
                 case ContentEnum.BulletinList:
                     return new BulletinsView();
                 case ContentEnum.BulletinDetail:

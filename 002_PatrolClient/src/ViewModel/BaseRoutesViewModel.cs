@@ -33,7 +33,7 @@ namespace PatrolClient.ViewModel
         public DelegateCommand CSendRoutes { get; set; }
 
 
-        #region 线路与巡Places
+        #region 线路与巡检点
         private ObservableCollection<RouteItemVM> _RouteItems = new ObservableCollection<RouteItemVM>();
         public ObservableCollection<RouteItemVM> RouteItems {
             get { return _RouteItems; }
@@ -109,7 +109,7 @@ namespace PatrolClient.ViewModel
         }
 
 
-        #region 对线路的Places的增删改查
+        #region 对线路的巡检点的增删改查
         protected void AddPlace() {
             if (Datas?.Count > 0) {
                 PlaceType controlType = MainWindowViewModel.UserStation.StationInfo.GetClientPlaceType();

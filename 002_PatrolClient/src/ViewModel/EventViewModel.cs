@@ -51,7 +51,7 @@ namespace PatrolClient.ViewModel
             return ($"是否要删除事件:{data.Name}", $"被删除的数据无法恢复.");
         }
 
-        #region BatAdd
+        #region BatchAdd
         public BatchAddViewModel BatchAddVM { get; set; }
         void InitBatchAdd()
         {
