@@ -51,7 +51,7 @@ namespace PatrolClient.ViewModel
             return ($"是否要删除事件:{data.Name}", $"被删除的数据无法恢复.");
         }
 
-        #region BatAdd
+        #region BatchAdd
         public BatchAddViewModel BatchAddVM { get; set; }
         void InitBatchAdd()
         {
@@ -63,13 +63,13 @@ namespace PatrolClient.ViewModel
             List<Event> events = new List<Event>();
             foreach (var item in selectedItems)
             {
-                var planItem = new Event()
+                var newEvent = new Event()
                 {
                     Card = item.Card,
                     Name = item.Name,
                     StationId = SelectedStationId,
                 };
-                events.Add(planItem);
+                events.Add(newEvent);
             }
             var response= (Querier as EventInvoker).BatchPost(events);
             if (response.IsSuccessful)
@@ -81,7 +81,7 @@ namespace PatrolClient.ViewModel
             {
                 try
                 {
-                    var errors = JsonConvert.DeserializeObject(response.Message, typeof(List<BatchPostResponse>)) as List<BatchPostResponse>;
+                    var errors = JsonConvert.DeserializeObject<List<BatchPostResponse>>(response.Message);
                     foreach (var resp in errors)
                     {
                         var errorIndex = selectedItems.FindIndex(i => i.Card == resp.Card);
